@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using TriggerActionsViewer.Data;
+using TriggerAction = TriggerActionsViewer.Data.TriggerAction;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using TriggerActionsViewer.Utils;

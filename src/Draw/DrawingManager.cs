@@ -188,6 +188,12 @@ namespace TriggerActionsViewer.Draw
 
             curveMgr = new CubicCurveManager(mainCanvas);
 
+            // Pages clamp their positions to this size, so it is handed on before the first layout.
+            foreach (PageComponent pageComp in pageCompList)
+            {
+                pageComp.GetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
+            }
+
             DrawLines();
             pageCompMgr.DrawPageComponent(mainCanvas);
 
@@ -466,6 +472,7 @@ namespace TriggerActionsViewer.Draw
                         {
                             pc.RemoveTriggerObjectList(tac);
                         }
+                        i--;
                         continue;
                     }
 
@@ -495,6 +502,7 @@ namespace TriggerActionsViewer.Draw
                             {
                                 pc.RemoveTriggerObjectList(tac);
                             }
+                            i--;
                             continue;
                         }
 
@@ -1475,6 +1483,7 @@ namespace TriggerActionsViewer.Draw
 
             edit_sourcePageName = editedTA.GetSourcePageName();
             edit_sourceEleName = editedTA.GetSourceElementName();
+            edit_dataReceived = editedTA.GetbDataReceived();
             CreateEditTargetRect(ArrowHeadPos, dd._color);
 
 
@@ -2431,7 +2440,12 @@ namespace TriggerActionsViewer.Draw
             {
                 return;
             }
+            string orgTriggerName = editedTAC.GetLinkedTriggerAction().GetTriggerName();
             editedTAC.SetEditedTriggerName();
+            if (orgTriggerName != editedTAC.GetLinkedTriggerAction().GetTriggerName())
+            {
+                AddEditedTriggerActionData(editedTAC.GetLinkedTriggerAction());
+            }
             SaveOrCancelEditedEvent(editedTAC, true);
         }
 
