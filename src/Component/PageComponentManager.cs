@@ -270,7 +270,7 @@ namespace TriggerActionsViewer.Component
         }
 
         // 페이지 컴포넌트의 좌표를 초기화
-        void SetPageComponentPosition()
+        public void SetPageComponentPosition()
         {
             // Places component i at angle i radians on a circle of radius 200 centred at
             // (200,200). For example, i = 1 gives about (308, 368). Because the angles are whole

@@ -193,6 +193,8 @@ namespace TriggerActionsViewer.Draw
             {
                 pageComp.GetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
             }
+            // The starting circle set before the size was known was clamped to (0,0); set it again.
+            pageCompMgr.SetPageComponentPosition();
 
             DrawLines();
             pageCompMgr.DrawPageComponent(mainCanvas);
