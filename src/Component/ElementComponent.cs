@@ -548,10 +548,11 @@ namespace TriggerActionsViewer.Component
         {
             if (inputEs != null && inputRect != null)
             {
-                // The fields keep their objects, so later status colour changes still reach
-                // inputRect.
+                // The fields are cleared, so a later CreateInputPoint makes and adds new shapes.
                 nameCanvas.Children.Remove(inputEs);
                 nameCanvas.Children.Remove(inputRect);
+                inputEs = null;
+                inputRect = null;
             }
             
         }

@@ -943,7 +943,7 @@ namespace TriggerActionsViewer.Component
 		
 		/// <summary>
 		/// Trigger rows are reindexed contiguously after a removal, so no gap is left. The card
-		/// height here always uses the expanded formula.
+		/// height follows the expand state, as in UpdateElementsPosition.
 		/// </summary>
 		private void UpdatePositionOfTriggerObjectList()
 		{
@@ -969,8 +969,15 @@ namespace TriggerActionsViewer.Component
 				elementCanvasTop += elementComponentList[i].GetElementHeight();
 			}
 
-			SetBackgroundHeight(pagePaddingTop + thumbnailAreaHeight + nameAreaHeight + nameAreaMarginBottom +
-				triggerActionCompList.Count * triggerObjAreaHeight + elementCanvasTop + pagePaddingBottom);
+			if (!bExpandedEventBox)
+			{
+				SetBackgroundHeight(pagePaddingTop + thumbnailAreaHeight + nameAreaHeight + nameAreaMarginBottom +
+					triggerActionCompList.Count * triggerObjAreaHeight + elementCanvasTop + pagePaddingBottom);
+			}
+			else
+			{
+				SetBackgroundHeight(pagePaddingTop + thumbnailAreaHeight + nameAreaHeight + nameAreaMarginBottom + pagePaddingBottom);
+			}
 		}
 
 		public List<TriggerActionComponent> GetTriggerObjectList()

@@ -122,20 +122,20 @@ namespace TriggerActionsViewer.Component
                             return bCreate;
                         }
                     }
-                    // 페이지가 타겟인 엘리먼트가 있으면 생성
-                    if (curPageData.GetElementDataList() != null)
+                }
+                // 페이지가 타겟인 엘리먼트가 있으면 생성
+                if (curPageData.GetElementDataList() != null)
+                {
+                    foreach (ElementData ed in curPageData.GetElementDataList())
                     {
-                        foreach (ElementData ed in curPageData.GetElementDataList())
+                        if (ed.GetTriggerActionDataList() != null)
                         {
-                            if (ed.GetTriggerActionDataList() != null)
+                            foreach (TriggerActionData tad in ed.GetTriggerActionDataList())
                             {
-                                foreach (TriggerActionData tad in ed.GetTriggerActionDataList())
+                                if (tad.GetTargetPageName() == pd.GetPageName())
                                 {
-                                    if (tad.GetTargetPageName() == pd.GetPageName())
-                                    {
-                                        bCreate = true;
-                                        return bCreate;
-                                    }
+                                    bCreate = true;
+                                    return bCreate;
                                 }
                             }
                         }
@@ -170,19 +170,19 @@ namespace TriggerActionsViewer.Component
                             return bCreate;
                         }
                     }
-                    if (curPageData.GetElementDataList() != null)
+                }
+                if (curPageData.GetElementDataList() != null)
+                {
+                    foreach (ElementData curEleData in curPageData.GetElementDataList())
                     {
-                        foreach (ElementData curEleData in curPageData.GetElementDataList())
+                        if (curEleData.GetTriggerActionDataList() != null)
                         {
-                            if (curEleData.GetTriggerActionDataList() != null)
+                            foreach (TriggerActionData tad in curEleData.GetTriggerActionDataList())
                             {
-                                foreach (TriggerActionData tad in curEleData.GetTriggerActionDataList())
+                                if (tad.GetTargetElementName() != null && tad.GetTargetPageName() == pd.GetPageName() && tad.GetTargetElementName() == ed.GetElementName())
                                 {
-                                    if (tad.GetTargetElementName() != null && tad.GetTargetPageName() == pd.GetPageName() && tad.GetTargetElementName() == ed.GetElementName())
-                                    {
-                                        bCreate = true;
-                                        return bCreate;
-                                    }
+                                    bCreate = true;
+                                    return bCreate;
                                 }
                             }
                         }

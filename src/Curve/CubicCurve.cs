@@ -159,8 +159,8 @@ namespace TriggerActionsViewer.Curve
                 // Element coordinates are local to their parent canvas; adding the source page's
                 // canvas offset turns them into drawing-surface coordinates, e.g. a right-centre
                 // of (120, 40) on a page at (300, 200) gives (420, 240).
-                x = Utils.GetRightCenterPoint(_srcElement, _srcbaseElement).X + Canvas.GetLeft(_srcbasePage);
-                y = Utils.GetRightCenterPoint(_srcElement, _srcbaseElement).Y + Canvas.GetTop(_srcbasePage);
+                x = Utils.GetRightCenterPoint(_srcElement, _srcbaseElement).X + Utils.GetLeftOfBaseCanvas(_srcbasePage);
+                y = Utils.GetRightCenterPoint(_srcElement, _srcbaseElement).Y + Utils.GetTopOfBaseCanvas(_srcbasePage);
                 startP = new Point(x, y);
                 return;
             }
@@ -177,8 +177,8 @@ namespace TriggerActionsViewer.Curve
                     // On a same-page link the end sits 30 units right of the target's
                     // right-centre, so the curve loops back out to the right instead of ending
                     // where it started.
-                    x = Utils.GetRightCenterPoint(_targetElement, _targetbaseElement).X + Canvas.GetLeft(_targetbasePage) + 30;
-                    y = Utils.GetRightCenterPoint(_targetElement, _targetbaseElement).Y + Canvas.GetTop(_targetbasePage);
+                    x = Utils.GetRightCenterPoint(_targetElement, _targetbaseElement).X + Utils.GetLeftOfBaseCanvas(_targetbasePage) + 30;
+                    y = Utils.GetRightCenterPoint(_targetElement, _targetbaseElement).Y + Utils.GetTopOfBaseCanvas(_targetbasePage);
                     endP = new Point(x, y);
                     return;
                 }
@@ -189,8 +189,8 @@ namespace TriggerActionsViewer.Curve
             if (_targetElement != null)
             {
                 double x, y;
-                x = Utils.GetLeftCenterPoint(_targetElement, _targetbaseElement).X + Canvas.GetLeft(_targetbasePage);
-                y = Utils.GetLeftCenterPoint(_targetElement, _targetbaseElement).Y + Canvas.GetTop(_targetbasePage);
+                x = Utils.GetLeftCenterPoint(_targetElement, _targetbaseElement).X + Utils.GetLeftOfBaseCanvas(_targetbasePage);
+                y = Utils.GetLeftCenterPoint(_targetElement, _targetbaseElement).Y + Utils.GetTopOfBaseCanvas(_targetbasePage);
                 endP = new Point(x, y);
                 return;
             }
@@ -300,12 +300,12 @@ namespace TriggerActionsViewer.Curve
                 // this must match how GetEndPointFromFrameworkElement places the end, or the arrow
                 // head drifts off the target edge.
                 if (_targetElement != null)
-                    rect = new Rect(Canvas.GetLeft(_targetbasePage) + Canvas.GetLeft(_targetElement) + Canvas.GetLeft(_targetbaseElement),
-                                        Canvas.GetTop(_targetbasePage) + Canvas.GetTop(_targetElement) + Canvas.GetTop(_targetbaseElement),
+                    rect = new Rect(Utils.GetLeftOfBaseCanvas(_targetbasePage) + Canvas.GetLeft(_targetElement) + Utils.GetLeftOfBaseCanvas(_targetbaseElement),
+                                        Utils.GetTopOfBaseCanvas(_targetbasePage) + Canvas.GetTop(_targetElement) + Utils.GetTopOfBaseCanvas(_targetbaseElement),
                                             _targetElement.Width, _targetElement.Height);
                 else
-                    rect = new Rect(Canvas.GetLeft(_targetPage) + Canvas.GetLeft(_targetbasePage),
-                                        Canvas.GetTop(_targetPage) + Canvas.GetTop(_targetbasePage),
+                    rect = new Rect(Canvas.GetLeft(_targetPage) + Utils.GetLeftOfBaseCanvas(_targetbasePage),
+                                        Canvas.GetTop(_targetPage) + Utils.GetTopOfBaseCanvas(_targetbasePage),
                                             _targetPage.Width, _targetPage.Height);
             }
             
@@ -321,8 +321,8 @@ namespace TriggerActionsViewer.Curve
             FrameworkElement page = target.Parent as Canvas;
             if (page != null && Double.IsNaN(Canvas.GetLeft(page))) page = null;
 
-            Rect rect = new Rect(Canvas.GetLeft(target) + Canvas.GetLeft(page),
-                        Canvas.GetTop(target) + Canvas.GetTop(page),
+            Rect rect = new Rect(Canvas.GetLeft(target) + Utils.GetLeftOfBaseCanvas(page),
+                        Canvas.GetTop(target) + Utils.GetTopOfBaseCanvas(page),
                         target.Width, target.Height);
             double l = Utils.FindTimeOfIntersectRect(startP, p1, p2, endP, rect, 0.5);
             pt = Utils.GetCubicCurvePoint(startP, p1, p2, endP, l);

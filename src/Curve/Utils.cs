@@ -206,6 +206,18 @@ namespace TriggerActionsViewer.Curve
             }
         }
 
+        /// <summary>
+        /// Canvas offset of a base canvas; a base left out as absent (null) adds nothing.
+        /// </summary>
+        public static double GetLeftOfBaseCanvas(FrameworkElement baseComp)
+        {
+            return baseComp != null ? Canvas.GetLeft(baseComp) : 0.0;
+        }
+        public static double GetTopOfBaseCanvas(FrameworkElement baseComp)
+        {
+            return baseComp != null ? Canvas.GetTop(baseComp) : 0.0;
+        }
+
         // nth : 0 -> 1 -> 2 <- (1) <- (0) 번갈아 가는 순서로 증가하는 번호
         public static int GetControlPointsFromOrder(int nth, Point startP, Point endP, double controlDiff, out Point p1, out Point p2, bool bSameTarget = false)
         {

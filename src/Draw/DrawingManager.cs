@@ -2144,8 +2144,8 @@ namespace TriggerActionsViewer.Draw
             if (fe_parent == null)
             {
                 rc = new Rect(
-                    Canvas.GetLeft(fe) + Canvas.GetLeft(targetNameCV),
-                    Canvas.GetTop(fe) + Canvas.GetTop(targetNameCV), fe.Width, fe.Height);
+                    Canvas.GetLeft(fe) + Curve.Utils.GetLeftOfBaseCanvas(targetNameCV),
+                    Canvas.GetTop(fe) + Curve.Utils.GetTopOfBaseCanvas(targetNameCV), fe.Width, fe.Height);
             }
             else
             {
@@ -2156,8 +2156,8 @@ namespace TriggerActionsViewer.Draw
                 }
 
                 rc = new Rect(
-                 Canvas.GetLeft(fe) + Canvas.GetLeft(targetNameCV) + Canvas.GetLeft(targetPageCV),
-                 Canvas.GetTop(fe) + Canvas.GetTop(targetNameCV) + Canvas.GetTop(targetPageCV), fe.Width, fe.Height);
+                 Canvas.GetLeft(fe) + Curve.Utils.GetLeftOfBaseCanvas(targetNameCV) + Curve.Utils.GetLeftOfBaseCanvas(targetPageCV),
+                 Canvas.GetTop(fe) + Curve.Utils.GetTopOfBaseCanvas(targetNameCV) + Curve.Utils.GetTopOfBaseCanvas(targetPageCV), fe.Width, fe.Height);
             }
             
             return rc;
@@ -2630,6 +2630,7 @@ namespace TriggerActionsViewer.Draw
                 cbi.Height = 30;
                 cbi.Name = actParamsList[i].GetName();
                 cbi.Content = actParamsList[i].GetNameLanguage(); 
+                cb.Items.Add(cbi);
                 if (initParam != null)
                 {
                      if (cbi.Name.ToString() == initParam)
@@ -2637,7 +2638,6 @@ namespace TriggerActionsViewer.Draw
                          cb.SelectedItem = cbi;
                      }
                 }
-                cb.Items.Add(cbi);
             }
             if (cb.SelectedItem == null)
             {

@@ -30,11 +30,10 @@ namespace TriggerActionsViewer.ToolBar
         private AutoArrangeHandler AutoArrangeHandle;
         private FitToScreenHandler FitToScreenHandle;
         /// <summary>
-        /// Starts at 1.0 while the slider is set to 0.8; setting the slider in CreateZoomSlider
-        /// runs ValueChanged before anything subscribes, so zoomValueChangedHandle must not be null
-        /// at that point or construction throws.
+        /// Starts at the slider's 0.8; setting the slider in CreateZoomSlider runs before
+        /// ValueChanged is attached, so it does not update zoom itself.
         /// </summary>
-        private double zoom = 1.0;
+        private double zoom = 0.8;
         private bool bEnableMouseEvt = true;
 
         public mainToolBar()
@@ -168,8 +167,8 @@ namespace TriggerActionsViewer.ToolBar
             zoomSlider.Minimum = 0.25;
             zoomSlider.Maximum = 1.5;
             zoomSlider.TickFrequency = 0.1;
-            // Setting Value here raises ValueChanged immediately, since the handler is attached
-            // below; changing the order would change whether listeners see the initial 0.8.
+            // Set before the handler is attached below, so listeners do not see the initial 0.8;
+            // zoom starts at the same value.
             zoomSlider.Value = 0.8;
 
             Style style = this.FindResource("Horizontal_Slider") as Style;

@@ -26,15 +26,15 @@ namespace TriggerActionsViewer.Utils
         private void CheckWritePermission()
         {
             System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(DirPath);
-            if (!di.Exists)
-            {
-                System.IO.Directory.CreateDirectory(DirPath);
-            }
-
             string tmpPath = DirPath + @"\temp";
 
             try
             {
+                if (!di.Exists)
+                {
+                    System.IO.Directory.CreateDirectory(DirPath);
+                }
+
                 using (System.IO.StreamWriter sw = new System.IO.StreamWriter(tmpPath))
                 {
                     _writePermission = true;
@@ -96,6 +96,7 @@ namespace TriggerActionsViewer.Utils
         private static bool _writePermission = false;
         private long fileSize;
         private bool firstTimeCheck;
+        private System.DateTime fileSizeDay;
         private static UserLog singleton = null;
         /// <summary>
         /// Lazy singleton with no locking; call it from one thread, or two loggers may be created.
@@ -142,10 +143,11 @@ namespace TriggerActionsViewer.Utils
                 return;
             }
 
-            // The size is scanned from disk only once a file exists; until then every call rescans
-            // and gets 0.
-            if (!firstTimeCheck)
+            // The size is scanned from disk once a file exists, and again on a new day, whose
+            // numbering starts at 0; until then every call rescans and gets 0.
+            if (!firstTimeCheck || fileSizeDay != System.DateTime.Today)
             {
+                fileSizeDay = System.DateTime.Today;
                 fileSize = FirstTimeCheck();
             }
             string logStr = $"{GetDateTime()}|" + McLevelString[(int)nLevel]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace TriggerActionsViewer.Utils
@@ -6,14 +7,14 @@ namespace TriggerActionsViewer.Utils
     class UtilsDouble
     {
         /// <summary>
-        /// Parsing uses the current culture, so "1.5" may fail or read differently under cultures
-        /// that use a decimal comma. A missing attribute gives 0.0.
+        /// Parsing uses the invariant culture, as the content file writes "1.5" under every
+        /// culture. A missing attribute gives 0.0.
         /// </summary>
         public static double GetAttributeDouble(XElement _node,  string item)
         {
             if (_node.Attribute(item) != null)
             {
-                return Convert.ToDouble(_node.Attribute(item).Value);
+                return Convert.ToDouble(_node.Attribute(item).Value, CultureInfo.InvariantCulture);
             }
             return 0.0;
         }
@@ -21,7 +22,7 @@ namespace TriggerActionsViewer.Utils
         {
             if (_node.Element(item) != null)
             {
-                return Convert.ToDouble(_node.Element(item).Value);
+                return Convert.ToDouble(_node.Element(item).Value, CultureInfo.InvariantCulture);
             }
             return 0.0;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -80,6 +81,22 @@ namespace TriggerActionsViewer.Tests
 
             Assert.Equal(2, pages[2].GetTriggerActionDataList().Count);
             Assert.Equal("PlayVideo", pages[2].GetElementDataList().Single().GetTriggerActionDataList().Single().GetActionName());
+        }
+
+        [Fact]
+        public void AnimationDuration_IsReadWithADecimalPointUnderACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                PageDataManager mgr = new PageDataManager(Path.Combine(AppContext.BaseDirectory, "Sample.LFD"));
+                Assert.Equal(1.5, mgr.GetPageDataList()[1].GetElementDataList()[1].GetTriggerActionDataList().Single().GetAnimationDuration());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
