@@ -943,7 +943,7 @@ namespace TriggerActionsViewer.Component
 		
 		/// <summary>
 		/// Trigger rows are reindexed contiguously after a removal, so no gap is left. The card
-		/// height follows the expand state, as in UpdateElementsPosition.
+		/// height follows the expand state.
 		/// </summary>
 		private void UpdatePositionOfTriggerObjectList()
 		{
@@ -959,25 +959,8 @@ namespace TriggerActionsViewer.Component
 				tac.UpdateBaseCanvasTop();
 			}
 
-			double elementCanvasTop = 0;
-			for (int i = 0; i < elementComponentList.Count; i++)
-			{
-				ElementComponent ec = elementComponentList[i];
-
-				ec.UpdateBaseCanvasTop(linkedPageData.GetTriggerActionDataList().Count, elementCanvasTop);
-
-				elementCanvasTop += elementComponentList[i].GetElementHeight();
-			}
-
-			if (!bExpandedEventBox)
-			{
-				SetBackgroundHeight(pagePaddingTop + thumbnailAreaHeight + nameAreaHeight + nameAreaMarginBottom +
-					triggerActionCompList.Count * triggerObjAreaHeight + elementCanvasTop + pagePaddingBottom);
-			}
-			else
-			{
-				SetBackgroundHeight(pagePaddingTop + thumbnailAreaHeight + nameAreaHeight + nameAreaMarginBottom + pagePaddingBottom);
-			}
+			// Elements are restacked and the card sized as after an element changes height.
+			UpdateElementsPosition(null, bExpandedEventBox);
 		}
 
 		public List<TriggerActionComponent> GetTriggerObjectList()
