@@ -63,7 +63,7 @@ namespace TriggerActionsViewer
             {
                 return;
             }
-            wmCommunication.PostOpentMessageByBroadCast(drawingManager.pageCompMgr.GetSelectedPageIndex());
+            wmCommunication.PostOpenMessageByBroadCast(drawingManager.pageCompMgr.GetSelectedPageIndex());
         }
 
         private void MainToolBar_AutoArrange()

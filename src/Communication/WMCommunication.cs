@@ -175,9 +175,9 @@ namespace TriggerActionsViewer.Communication
             SendMessage(author_Hwnd, WM_COPYDATA, 0, ref cd);
         }
 
-        public void PostOpentMessageByBroadCast(uint wParam)
+        public void PostOpenMessageByBroadCast(uint wParam)
         {
-            UserLog.GetInstance().InfLog("PostOpentMessageByBroadCast() - HWND :" + HWND_BROADCAST + " , SelectedPageIndex :" + wParam);
+            UserLog.GetInstance().InfLog("PostOpenMessageByBroadCast() - HWND :" + HWND_BROADCAST + " , SelectedPageIndex :" + wParam);
             // Posting is asynchronous, so the preview may not exist yet when this returns.
             PostMessage(new IntPtr(HWND_BROADCAST), openPreviewMsg, wParam, 0);
             // Clears the cached handle so the next send looks up the newly opened preview window.

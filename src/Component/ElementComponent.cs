@@ -232,7 +232,7 @@ namespace TriggerActionsViewer.Component
             return elementColor;
         }
 
-        public List<TriggerActionComponent> GettriggerActionCompList()
+        public List<TriggerActionComponent> GetTriggerActionCompList()
         {
             return triggerActionCompList;
         }

@@ -161,14 +161,14 @@ namespace TriggerActionsViewer.Component
 			// background slices, the name bar and, less both paddings, the white events panel
 			// (160).
 			SetBackgroundWidth(pagePaddingLeft + thumbnailAreaWidth + pagePaddingRight);
-			AdjustBackgroundheight();
+			AdjustBackgroundHeight();
 		}
 
 		/// <summary>
 		/// Sizes the card for the expanded state. The collapse path and the element-move path use
 		/// their own sums, without the second nameAreaMarginBottom.
 		/// </summary>
-		public void AdjustBackgroundheight()
+		public void AdjustBackgroundHeight()
 		{
 			double elementsHeight = GetElementsHeight();
 			SetBackgroundHeight(
@@ -367,7 +367,7 @@ namespace TriggerActionsViewer.Component
 			SetBackgroundColorByStatus(PageComponentStatus.Normal);
 		}
 
-		public void SetPageComonentStatusTargeted()
+		public void SetPageComponentStatusTargeted()
 		{
 			SetBackgroundColorByStatus(PageComponentStatus.Targeted);
 		}
@@ -689,7 +689,7 @@ namespace TriggerActionsViewer.Component
 
 		/// <summary>
 		/// Each new row is placed at the current total element height, so it stacks under the
-		/// existing rows. It must be added to the list before AdjustBackgroundheight for the card
+		/// existing rows. It must be added to the list before AdjustBackgroundHeight for the card
 		/// to grow by its height.
 		/// </summary>
 		public void CreateElement(ElementData ed)
@@ -706,7 +706,7 @@ namespace TriggerActionsViewer.Component
 			elementComponentList.Add(ec);
 
 			baseCanvas.Children.Add(ec.GetElementCanvas());
-			AdjustBackgroundheight();
+			AdjustBackgroundHeight();
 		}
 
 		private void CreateElements(string eleName = null)
@@ -776,9 +776,9 @@ namespace TriggerActionsViewer.Component
 					if (ec == enteredEc)
 					{
 						ec.SetElementStatusNormal();
-						if (ec.GettriggerActionCompList() != null)
+						if (ec.GetTriggerActionCompList() != null)
 						{
-							foreach (TriggerActionComponent tac in ec.GettriggerActionCompList())
+							foreach (TriggerActionComponent tac in ec.GetTriggerActionCompList())
 							{
 								tac.SetTriggerStatusNormal();
 							}
@@ -787,9 +787,9 @@ namespace TriggerActionsViewer.Component
 					else
 					{
 						ec.SetElementStatusDim();
-						if (ec.GettriggerActionCompList() != null)
+						if (ec.GetTriggerActionCompList() != null)
 						{
-							foreach (TriggerActionComponent tac in ec.GettriggerActionCompList())
+							foreach (TriggerActionComponent tac in ec.GetTriggerActionCompList())
 							{
 								tac.SetTriggerStatusDim();
 							}
@@ -817,9 +817,9 @@ namespace TriggerActionsViewer.Component
 			foreach (ElementComponent ec in elementComponentList)
 			{
 				ec.SetElementStatusNormal();
-				if (ec.GettriggerActionCompList() != null)
+				if (ec.GetTriggerActionCompList() != null)
 				{
-					foreach (TriggerActionComponent tac in ec.GettriggerActionCompList())
+					foreach (TriggerActionComponent tac in ec.GetTriggerActionCompList())
 					{
                         tac.SetTriggerStatusNormal();
 					}

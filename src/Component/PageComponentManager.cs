@@ -335,7 +335,7 @@ namespace TriggerActionsViewer.Component
                 int eleCount = 0;
                 foreach (ElementComponent eCom in pc.GetElementComponentList())
                 {
-                    eleCount += eCom.GettriggerActionCompList().Count;
+                    eleCount += eCom.GetTriggerActionCompList().Count;
                 }
                 totalCount += eleCount;
             }
@@ -533,7 +533,7 @@ namespace TriggerActionsViewer.Component
                             {
                                 if (eCom != null)
                                 {
-                                    List<TriggerActionComponent> tcList = eCom.GettriggerActionCompList();
+                                    List<TriggerActionComponent> tcList = eCom.GetTriggerActionCompList();
                                     if (tcList != null)
                                     {
                                         for (int j = 0; j < tcList.Count; j++)

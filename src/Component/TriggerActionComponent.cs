@@ -27,7 +27,7 @@ namespace TriggerActionsViewer.Component
         /// <summary>
         /// Used for both width and height, so the type icon is always square.
         /// </summary>
-        public static double triggerTypeIConWidth = 16;
+        public static double triggerTypeIconWidth = 16;
 
         public delegate void EditTriggerObjectHandler(TriggerActionComponent to); // Edit handler
         public delegate void DeleteTriggerObjectHandler(TriggerActionComponent to); // Delete handler
@@ -595,8 +595,8 @@ namespace TriggerActionsViewer.Component
             else
                 return;
 
-            triggerTypeIcon.Width = triggerTypeIConWidth;
-            triggerTypeIcon.Height = triggerTypeIConWidth;
+            triggerTypeIcon.Width = triggerTypeIconWidth;
+            triggerTypeIcon.Height = triggerTypeIconWidth;
 
             Canvas.SetLeft(triggerTypeIcon, 113);
             Canvas.SetTop(triggerTypeIcon, 7);

@@ -32,7 +32,7 @@ namespace TriggerActionsViewer.Component
         /// Also used as the icon height and the text block height, so the name row and the icon
         /// stay the same height.
         /// </summary>
-        public static double triggerTypeIConWidth = 16;
+        public static double triggerTypeIconWidth = 16;
         TriggerAction linkedTriggerAction;
         Canvas baseCanvas;
         Rectangle backgroundRect;
@@ -323,8 +323,8 @@ namespace TriggerActionsViewer.Component
             {
                 triggerTypeIcon.OpacityMask = new ImageBrush(UtilsFile.CreateBitmapImageFromPath(UtilsFile.GetResourcesPath("Resources/Images/event_ic_network_nor.png")));
             }
-            triggerTypeIcon.Width = triggerTypeIConWidth;
-            triggerTypeIcon.Height = triggerTypeIConWidth;
+            triggerTypeIcon.Width = triggerTypeIconWidth;
+            triggerTypeIcon.Height = triggerTypeIconWidth;
             // Fixed layout: name text from x 22 (82 wide), icon at x 113, connection point at x
             // 138, divider from x 22 to x 138 at y 29.
             Canvas.SetLeft(triggerTypeIcon, 113);
@@ -356,7 +356,7 @@ namespace TriggerActionsViewer.Component
             triggerObjTB.FontFamily = new FontFamily("Tahoma");
             triggerObjTB.FontSize = 12;
             triggerObjTB.Width = 82;
-            triggerObjTB.Height = triggerTypeIConWidth;
+            triggerObjTB.Height = triggerTypeIconWidth;
             Canvas.SetLeft(triggerObjTB, 22);
             Canvas.SetTop(triggerObjTB, 7);
             baseCanvas.Children.Add(triggerObjTB);

@@ -141,17 +141,17 @@ namespace TriggerActionsViewer.Data
             // DTDs are ignored and no resolver is set, so external entities in the file are not
             // loaded.
             XmlReaderSettings readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
-            XDocument xCocument;
+            XDocument xDocument;
             using (XmlReader reader = XmlReader.Create(path, readerSettings))
             {
-                xCocument = XDocument.Load(reader);
+                xDocument = XDocument.Load(reader);
             }
-            if (xCocument == null)
+            if (xDocument == null)
                 return;
 
             // The root must be "Content"; any other root gives an empty list, with player type and
             // version left null.
-            XElement package = xCocument.Element("Content");
+            XElement package = xDocument.Element("Content");
             if (package == null)
                 return;
 

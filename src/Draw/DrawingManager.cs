@@ -88,7 +88,7 @@ namespace TriggerActionsViewer.Draw
         public EventTriggerConfigManager eventTriggerConfigMgr;
        
         private List<TriggerActionComponent> mouseEnteredTriActCompListOfPage;
-        private List<List<TriggerActionComponent>> mouseEnterdTriActCompListsOfElement;
+        private List<List<TriggerActionComponent>> mouseEnteredTriActCompListsOfElement;
 
         private CubicCurveManager curveMgr = null;
 
@@ -129,13 +129,13 @@ namespace TriggerActionsViewer.Draw
         {
             mainCanvas = c;
 
-            mouseEnterdTriActCompListsOfElement = new List<List<TriggerActionComponent>>();
+            mouseEnteredTriActCompListsOfElement = new List<List<TriggerActionComponent>>();
             
             // Loads the first *.LFD file in the user's application-data viewer folder. If there is
             // none, the page list stays null and drawing is skipped.
             DrawFromFile(mainCanvas); //load default LFD file
 
-            CreateDawingDataAndDraw();
+            CreateDrawingDataAndDraw();
         }
        
         public void DrawFromFile(Canvas c, string path = null)
@@ -174,11 +174,11 @@ namespace TriggerActionsViewer.Draw
             LoadConfigFile(type, version);
         }
 
-        void CreateDawingDataAndDraw()
+        void CreateDrawingDataAndDraw()
         {
             if (pageCompList == null)
             {
-                UserLog.GetInstance().ErrorLog("DrawingManager - CreateDawingDataAndDraw() : pageComponent list is null ");
+                UserLog.GetInstance().ErrorLog("DrawingManager - CreateDrawingDataAndDraw() : pageComponent list is null ");
                 return;
             }
 
@@ -199,7 +199,7 @@ namespace TriggerActionsViewer.Draw
             DrawLines();
             pageCompMgr.DrawPageComponent(mainCanvas);
 
-            RegisterUpdateCurverEventHandler();
+            RegisterUpdateCurveEventHandler();
         }
 
         void SetSelectedPageComp()
@@ -262,7 +262,7 @@ namespace TriggerActionsViewer.Draw
                         {
                             if (elementComp != null)
                             {
-                                eleTriActCompList = elementComp.GettriggerActionCompList();
+                                eleTriActCompList = elementComp.GetTriggerActionCompList();
                                 CreateDrawingDataOfElement(pageComp, elementComp, eleTriActCompList, true);
                             }
                         }
@@ -612,7 +612,7 @@ namespace TriggerActionsViewer.Draw
             return retAction;
         }
 
-        void RegisterUpdateCurverEventHandler()
+        void RegisterUpdateCurveEventHandler()
         {
             foreach (PageComponent pageComp in pageCompList)
             {
@@ -654,7 +654,7 @@ namespace TriggerActionsViewer.Draw
             foreach (ElementComponent eleComp in cb.GetElementComponentList())
             {
                 eleComp.RegisterUpdateMouseEnterElementComponentHandler(SetMouseEnterElementComponentProperty);
-                foreach (TriggerActionComponent ta in eleComp.GettriggerActionCompList())
+                foreach (TriggerActionComponent ta in eleComp.GetTriggerActionCompList())
                 {
                     ta.RegisterUpdateMouseEnterTriggerObjectHandler(SetMouseEnterTriggerObjectProperty);
                     ta.RegisterUpdateMouseLeaveTriggerObjectHandler(SetMouseLeaveTriggerObjectProperty);
@@ -720,7 +720,7 @@ namespace TriggerActionsViewer.Draw
                         }
                         else
                         {
-                            pe.SetPageComonentStatusTargeted();
+                            pe.SetPageComponentStatusTargeted();
                         }
                     }
                 }
@@ -745,17 +745,17 @@ namespace TriggerActionsViewer.Draw
                     }
                 }
 
-                SetmouseEnterdTriActCompListsOfElementColor(mouseEnterdTriActCompListsOfElement, dd);
+                SetMouseEnteredTriActCompListsOfElementColor(mouseEnteredTriActCompListsOfElement, dd);
             }
         }
 
-        void SetmouseEnterdTriActCompListsOfElementColor(List<List<TriggerActionComponent>> list, DrawingData data)
+        void SetMouseEnteredTriActCompListsOfElementColor(List<List<TriggerActionComponent>> list, DrawingData data)
         {
             if (list != null)
             {
-                foreach (List<TriggerActionComponent> enterdCopList in list)
+                foreach (List<TriggerActionComponent> enteredCompList in list)
                 {
-                    foreach (TriggerActionComponent ta in enterdCopList)
+                    foreach (TriggerActionComponent ta in enteredCompList)
                     {
                         if (ta.GetLinkedTriggerAction() == data.triggerActionData)
                         {
@@ -788,7 +788,7 @@ namespace TriggerActionsViewer.Draw
                     {
                         eleComp.SetElementStatusDim();
 
-                        List<TriggerActionComponent> eTriActCompList = eleComp.GettriggerActionCompList();
+                        List<TriggerActionComponent> eTriActCompList = eleComp.GetTriggerActionCompList();
                         if (eTriActCompList != null)
                         {
                             foreach (TriggerActionComponent eTriActComp in eTriActCompList)
@@ -811,7 +811,7 @@ namespace TriggerActionsViewer.Draw
             }
 
             mouseEnteredTriActCompListOfPage = null;
-            mouseEnterdTriActCompListsOfElement.Clear(); 
+            mouseEnteredTriActCompListsOfElement.Clear(); 
         }
 
         void SetAllComponentStatusNormal()
@@ -836,7 +836,7 @@ namespace TriggerActionsViewer.Draw
                     {
                         eleComp.SetElementStatusNormal();
 
-                        List<TriggerActionComponent> eTriActCompList = eleComp.GettriggerActionCompList();
+                        List<TriggerActionComponent> eTriActCompList = eleComp.GetTriggerActionCompList();
                         if (eTriActCompList != null)
                         {
                             foreach (TriggerActionComponent eTriActComp in eTriActCompList)
@@ -868,7 +868,7 @@ namespace TriggerActionsViewer.Draw
             foreach (DrawingData dd in drawingDataList)
             {
                 curveMgr.SetColor(dimC, dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count, false);
-                List<TriggerActionComponent> eleTaCompList = enteredEle.GettriggerActionCompList();
+                List<TriggerActionComponent> eleTaCompList = enteredEle.GetTriggerActionCompList();
                 if (eleTaCompList != null)
                 {
                     foreach (TriggerActionComponent ta in eleTaCompList)
@@ -881,16 +881,16 @@ namespace TriggerActionsViewer.Draw
                 }
             }
         }
-        void SetElementTriggerStatusNormal(ElementComponent ec, bool bEnterdPage = false)
+        void SetElementTriggerStatusNormal(ElementComponent ec, bool bEnteredPage = false)
         {
             ec.SetElementStatusNormal();
 
-            List<TriggerActionComponent> eleTAList = ec.GettriggerActionCompList();
+            List<TriggerActionComponent> eleTAList = ec.GetTriggerActionCompList();
             if (eleTAList != null)
             {
-                if (bEnterdPage)
+                if (bEnteredPage)
                 {
-                    mouseEnterdTriActCompListsOfElement.Add(eleTAList);
+                    mouseEnteredTriActCompListsOfElement.Add(eleTAList);
                 }
                
                 foreach (TriggerActionComponent eleTA in eleTAList)
@@ -915,7 +915,7 @@ namespace TriggerActionsViewer.Draw
                             }
                             else
                             {
-                               pe.SetPageComonentStatusTargeted();
+                               pe.SetPageComponentStatusTargeted();
                             }
                         }
                     }
@@ -936,7 +936,7 @@ namespace TriggerActionsViewer.Draw
                 }
                 if (linkedTA.GetTargetElementName() == null && pageComp.GetLinkedCompName() == linkedTA.GetTargetPageName())
                 {
-                    pageComp.SetPageComonentStatusTargeted();
+                    pageComp.SetPageComponentStatusTargeted();
                 }
 
                 List<TriggerActionComponent> pageTAList = pageComp.GetTriggerObjectList();
@@ -975,7 +975,7 @@ namespace TriggerActionsViewer.Draw
                             }
                         }
 
-                        List<TriggerActionComponent> eleTAList = eleComp.GettriggerActionCompList();
+                        List<TriggerActionComponent> eleTAList = eleComp.GetTriggerActionCompList();
                         if (eleTAList != null)
                         {
                             foreach (TriggerActionComponent eleTA in eleTAList)
@@ -1036,7 +1036,7 @@ namespace TriggerActionsViewer.Draw
                             }
                             else
                             {
-                                pageCompTar.SetPageComonentStatusTargeted();
+                                pageCompTar.SetPageComponentStatusTargeted();
                             }
                         }
                     }
@@ -1052,11 +1052,11 @@ namespace TriggerActionsViewer.Draw
                         curveMgr.SetColor(dd._color, dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count, true);
                     }
                 }
-                if (mouseEnterdTriActCompListsOfElement != null)
+                if (mouseEnteredTriActCompListsOfElement != null)
                 {
-                    foreach (List<TriggerActionComponent> enterdCopList in mouseEnterdTriActCompListsOfElement)
+                    foreach (List<TriggerActionComponent> enteredCompList in mouseEnteredTriActCompListsOfElement)
                     {
-                        foreach (TriggerActionComponent ta in enterdCopList)
+                        foreach (TriggerActionComponent ta in enteredCompList)
                         {
                             if (ta.GetTriggerObject() == dd.srcFwElement)
                             {
@@ -1416,14 +1416,14 @@ namespace TriggerActionsViewer.Draw
 
             curveMgr.RemoveCurve(dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count);
             
-            RemovedrawingData(dd);
+            RemoveDrawingData(dd);
             
             AddDeletedTriggerActionData(ta);
 
             UpdateLines();
         }
 
-        void RemovedrawingData(DrawingData dd)
+        void RemoveDrawingData(DrawingData dd)
         {
             // Contains and Remove on a list of structs compare field by field. Any entry holding
             // the same action data, elements, count, name, colour and flag is treated as this one.
@@ -2022,7 +2022,7 @@ namespace TriggerActionsViewer.Draw
 
                 Rect rc = Rect.Empty;
                 bool bSamePage = false;
-                FindTargetCanvasRect2(mousePos, out rc, out bSamePage);
+                FindTargetCanvasRect(mousePos, out rc, out bSamePage);
 
                 if (edit_cc != null)
                 {
@@ -2034,7 +2034,7 @@ namespace TriggerActionsViewer.Draw
             }
         }
 
-        void FindTargetCanvasRect2(Point ep, out Rect rc, out bool bSamePage)
+        void FindTargetCanvasRect(Point ep, out Rect rc, out bool bSamePage)
         {
             rc = Rect.Empty;
             bSamePage = false;
@@ -2193,7 +2193,7 @@ namespace TriggerActionsViewer.Draw
                         {
                             targetPageIndex = pd.GetPageIndex();
                         }
-                        SetEditingActionComboBoxITem("Page", null, bSamePage, targetPageIndex);
+                        SetEditingActionComboBoxItem("Page", null, bSamePage, targetPageIndex);
                     }
                     else
                     {
@@ -2207,7 +2207,7 @@ namespace TriggerActionsViewer.Draw
                         {
                             type = ed.GetElementType();
                         }
-                        SetEditingActionComboBoxITem(type);
+                        SetEditingActionComboBoxItem(type);
                     }
                 }
             }else if(edit_targetPageName != null && edit_targetEleName == null)
@@ -2226,11 +2226,11 @@ namespace TriggerActionsViewer.Draw
                     targetPageIndex = pd.GetPageIndex();
                 }
 
-                SetEditingActionComboBoxITem("Page", null, bSamePage, targetPageIndex);
+                SetEditingActionComboBoxItem("Page", null, bSamePage, targetPageIndex);
             }
             else if (edit_targetPageName != null && edit_targetEleName != null)
             {
-                SetEditingActionComboBoxITem(edit_targetEleType);
+                SetEditingActionComboBoxItem(edit_targetEleType);
             }
 
             // This moves the handle onto the arrow head, wherever the curve ended after the drop.
@@ -2649,7 +2649,7 @@ namespace TriggerActionsViewer.Draw
         /// Builds one row per parameter, starting at grid row 1, with each row 46 pixels high. Two
         /// parameters give a grid height of 92. A page action collapses the grid to 0.
         /// </summary>
-        void CreateActionParamInputUI(List<ActionParams> actParams, bool bPage, bool bDataRecv = false, List<string> inItParamsData = null)
+        void CreateActionParamInputUI(List<ActionParams> actParams, bool bPage, bool bDataRecv = false, List<string> initParamsData = null)
         {
             int height = 0;
             if (bPage)
@@ -2693,9 +2693,9 @@ namespace TriggerActionsViewer.Draw
                         
                         cb.Name = tb.Name;
                         string initParam = null;
-                        if (inItParamsData != null && inItParamsData.Count > i)
+                        if (initParamsData != null && initParamsData.Count > i)
                         {
-                            initParam = inItParamsData[i];
+                            initParam = initParamsData[i];
                         }
                         CreateActionParamsComboBoxItems(cb, actParams, initParam);
                         cb.SelectionChanged += InputStringComboBox_SelectionChanged;
@@ -2745,9 +2745,9 @@ namespace TriggerActionsViewer.Draw
                         Canvas.SetTop(rb2, 8);
                         st.Children.Add(rb2);
 
-                        if (inItParamsData != null && inItParamsData.Count > i)
+                        if (initParamsData != null && initParamsData.Count > i)
                         {
-                            string data = inItParamsData[i];
+                            string data = initParamsData[i];
                             if (data.Equals("True", StringComparison.OrdinalIgnoreCase))
                             {
                                 rb1.IsChecked = true;
@@ -2765,7 +2765,7 @@ namespace TriggerActionsViewer.Draw
                         edit_ActionParamsGrid.Children.Add(st);
 
                         // A new action with no stored data starts with "true" checked.
-                        if (inItParamsData == null)
+                        if (initParamsData == null)
                         {
                             rb1.IsChecked = true;
                         }
@@ -2776,9 +2776,9 @@ namespace TriggerActionsViewer.Draw
                         tbox.Width = 128;
                         tbox.Height = 36;
                         tbox.Name = tb.Name;
-                        if (inItParamsData != null && inItParamsData.Count > i)
+                        if (initParamsData != null && initParamsData.Count > i)
                         {
-                            string data = inItParamsData[i];
+                            string data = initParamsData[i];
                             tbox.Text = data;
                         }
                         tbox.ToolTip = tbox.Text;
@@ -2789,7 +2789,7 @@ namespace TriggerActionsViewer.Draw
                         Canvas.SetTop(tbox, 5);
                         edit_ActionParamsGrid.Children.Add(tbox);
 
-                        if (inItParamsData == null)
+                        if (initParamsData == null)
                         {
                             // A single space is set after the handler is attached so the text
                             // change fires and the parameter list gets filled in.
@@ -2801,9 +2801,9 @@ namespace TriggerActionsViewer.Draw
                         numberTbox.Width = 128;
                         numberTbox.Height = 36;
                         numberTbox.Name = tb.Name;
-                        if (inItParamsData != null && inItParamsData.Count > i)
+                        if (initParamsData != null && initParamsData.Count > i)
                         {
-                            string data = inItParamsData[i];
+                            string data = initParamsData[i];
                             double d = 0;
                             Double.TryParse(data, out d);
                             numberTbox.Text = d.ToString();
@@ -2823,7 +2823,7 @@ namespace TriggerActionsViewer.Draw
 
                         // A new numeric input shows its allowed range as text. That text does not
                         // parse, so the invalid border appears until a number is typed.
-                        if (inItParamsData == null)
+                        if (initParamsData == null)
                         {
                             if (tb.Name == "Opacity") { //Content.AnimationOpacity(00, 0, 'Linear' )
                                 numberTbox.Text = "0 - 100";
@@ -3390,7 +3390,7 @@ namespace TriggerActionsViewer.Draw
             }
             
 
-            SetEditingActionComboBoxITem(eventType, ta.GetActionName(), bSamePage,targetPage.GetPageIndex());
+            SetEditingActionComboBoxItem(eventType, ta.GetActionName(), bSamePage,targetPage.GetPageIndex());
        }
 
         /// <summary>
@@ -3398,7 +3398,7 @@ namespace TriggerActionsViewer.Draw
         /// targeting another page. MovePage is not offered for the main page when the source and
         /// target pages are the same.
         /// </summary>
-        void SetEditingActionComboBoxITem(string type = null, string actionName = null, bool bSamepage = false, int targetPageIndex = -1)
+        void SetEditingActionComboBoxItem(string type = null, string actionName = null, bool bSamepage = false, int targetPageIndex = -1)
         {
             edit_ActionComboBox.Items.Clear();
             List<string> actions = eventTriggerConfigMgr.GetElementActionInfo(type).GetActionList();

@@ -142,7 +142,7 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
             _name = name;
             // Runs during construction and needs Application.Current with its resources loaded, so
             // actions cannot be built before the WPF application starts.
-            _nameLanguage = ConvetNameLanguage(name);
+            _nameLanguage = ConvertNameLanguage(name);
             _actionParamsList = actionParams;
             _animation = animation;
         }
@@ -156,7 +156,7 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
         /// Same mapping as ElementActionInfo.ConvertActionLanguage; change both together or the two
         /// will show different labels for one action.
         /// </summary>
-        private String ConvetNameLanguage(String name)
+        private String ConvertNameLanguage(String name)
         {
             String result = null;
 

@@ -41,7 +41,7 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
             switch (action)
             {
                 case "MovePage":
-                    // Keep these keys in step with ActionInfo.ConvetNameLanguage so an action
+                    // Keep these keys in step with ActionInfo.ConvertNameLanguage so an action
                     // shows the same label in both places.
                     result = System.Windows.Application.Current.FindResource("MIA_SID_GO_TO_PAGE_KR_GO").ToString();
                     break;

@@ -151,12 +151,12 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
                     anim = animStr.Equals("True", StringComparison.OrdinalIgnoreCase);
                 }
 
-                List<ActionParams> actionParms = null ;
+                List<ActionParams> actionParams = null ;
                 // Elements() never returns null, so only the Params check matters. Params with no
                 // Param children gives an empty list, not null.
                 if (e.Element("Params") != null && e.Element("Params").Elements("Param") != null)
                 {
-                    actionParms = e.Element("Params").Elements("Param")
+                    actionParams = e.Element("Params").Elements("Param")
                         .Select(p =>  new ActionParams(p.Element("Name") != null ? p.Element("Name").Value : null,
                                                 p.Element("InputType") != null ? p.Element("InputType").Value : null,
                                                 p.Element("Unit") != null ? p.Element("Unit").Value : null,
@@ -165,7 +165,7 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
 
                 }
 
-                ActionInfo actionInfo = new ActionInfo(name, actionParms ,anim);
+                ActionInfo actionInfo = new ActionInfo(name, actionParams ,anim);
                 AddAction(actionInfo);
             }
         }
