@@ -43,21 +43,21 @@ namespace TriggerActionsViewer
             // Read from HKEY_CLASSES_ROOT. When the key is missing, both values stay 0 and the US
             // default is chosen.
             string subKey = "Software\\MagicInfo-i\\MagicInfo-i Premium Author";
-            int substr1 = 0;
-            int substr2 = 0;
+            int locale = 0;
+            int subLocale = 0;
             using (RegistryKey rk = Registry.ClassesRoot.OpenSubKey(subKey))
             {
                 if (rk != null)
                 {
                     // Convert.ToInt32 turns a missing (null) value into 0, but throws if the value is
                     // non-numeric text.
-                    substr1 = Convert.ToInt32(rk.GetValue("Locale"));
-                    substr2 = Convert.ToInt32(rk.GetValue("SubLocale"));
+                    locale = Convert.ToInt32(rk.GetValue("Locale"));
+                    subLocale = Convert.ToInt32(rk.GetValue("SubLocale"));
                 }
             }
 
 
-            SetLanguageDictionary(substr1, substr2);
+            SetLanguageDictionary(locale, subLocale);
 
         }
 

@@ -117,7 +117,7 @@ namespace TriggerActionsViewer
                     closeMessageBox.SendMessageToMainWindow += CloseMessageBox_SendMessageToMainWindow;
                     Grid.SetRow(closeMessageBox, 1);
                     mainGrid.Children.Add(closeMessageBox);
-                    mainToolBar.SetDisableMouseEvent(false);
+                    mainToolBar.SetEnableMouseEvent(false);
                 }
                 return;
             }
@@ -134,7 +134,7 @@ namespace TriggerActionsViewer
             {
                 mainGrid.Children.Remove(closeMessageBox);
                 closeMessageBox = null;
-                mainToolBar.SetDisableMouseEvent(true);
+                mainToolBar.SetEnableMouseEvent(true);
                 return;
             }
             if (i == 1)

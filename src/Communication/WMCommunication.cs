@@ -17,7 +17,7 @@ namespace TriggerActionsViewer.Communication
         /// lpData is marshalled as an ANSI string, so the receiver gets a pointer to a
         /// null-terminated byte buffer.
         /// </summary>
-        public struct COPYDATASTRUCT1
+        public struct COPYDATASTRUCT_STRING
         {
             public IntPtr dwData;
             public int cbData;
@@ -27,16 +27,16 @@ namespace TriggerActionsViewer.Communication
         /// <summary>
         /// For this struct the caller allocates and frees lpData itself.
         /// </summary>
-        public struct COPYDATASTRUCT2
+        public struct COPYDATASTRUCT_POINTER
         {
             public IntPtr dwData;
             public int cbData;
             public IntPtr lpData;
         }
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        public static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, uint wParam, ref COPYDATASTRUCT1 lParam);
+        public static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, uint wParam, ref COPYDATASTRUCT_STRING lParam);
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        public static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, uint wParam, ref COPYDATASTRUCT2 lParam);
+        public static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, uint wParam, ref COPYDATASTRUCT_POINTER lParam);
 
         /// <summary>
         /// Passing this as the target handle makes PostMessage go to every top-level window.
@@ -106,7 +106,7 @@ namespace TriggerActionsViewer.Communication
         public void CreateCopyDataStructAndSendMsgToPlayer(IntPtr dw, string msg)
         {
             //송신 구조체 생성
-            COPYDATASTRUCT1 cds;
+            COPYDATASTRUCT_STRING cds;
             cds.dwData = dw;
             byte[] sarr = System.Text.Encoding.Default.GetBytes(msg);
             // The +1 covers the terminating null. Encoding.Default matches the ANSI marshalling,
@@ -127,26 +127,26 @@ namespace TriggerActionsViewer.Communication
             {
                 DrawingManager.EditData editdata = editdatas[i];
                 //송신 구조체 생성
-                COPYDATASTRUCT2 cds;
+                COPYDATASTRUCT_POINTER cds;
                 cds.dwData = (IntPtr)0x1;
                 // The size is taken from the marshalled layout of EditData, so the receiver must
                 // use the same struct layout.
                 cds.cbData = Marshal.SizeOf(editdata);
-                IntPtr intPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(editdata));
-                Marshal.StructureToPtr(editdata, intPtr, true);
-                cds.lpData = intPtr;
-                IntPtr intPtr2 = Marshal.AllocCoTaskMem(Marshal.SizeOf(cds));
-                Marshal.StructureToPtr(cds, intPtr2, true);
+                IntPtr editDataPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(editdata));
+                Marshal.StructureToPtr(editdata, editDataPtr, true);
+                cds.lpData = editDataPtr;
+                IntPtr cdsPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(cds));
+                Marshal.StructureToPtr(cds, cdsPtr, true);
                 // SendMessage is synchronous, so the buffers are still alive while the receiver
                 // reads them and can be freed right after.
                 SendMessage(cds);
-                Marshal.FreeCoTaskMem(intPtr2);
-                Marshal.FreeCoTaskMem(intPtr);
+                Marshal.FreeCoTaskMem(cdsPtr);
+                Marshal.FreeCoTaskMem(editDataPtr);
             }
         }
 
         // 플레이어 미리보기 창에 Message를 보낸다.
-        private void SendMessage(COPYDATASTRUCT1 cd)
+        private void SendMessage(COPYDATASTRUCT_STRING cd)
         {
             //이전에 Window를 못찾았으면 
             if (playerPreview_Hwnd == IntPtr.Zero)
@@ -163,7 +163,7 @@ namespace TriggerActionsViewer.Communication
         }
 
         // 저작 도구 창에 Message를 보낸다.
-        private void SendMessage(COPYDATASTRUCT2 cd)
+        private void SendMessage(COPYDATASTRUCT_POINTER cd)
         {
             //이전에 Window를 못찾았으면 
             if (author_Hwnd == IntPtr.Zero)

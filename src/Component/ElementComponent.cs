@@ -402,17 +402,17 @@ namespace TriggerActionsViewer.Component
             SetElementEditmode(to);
         }
 
-        public void SetEnabled(bool bEdit)
+        public void SetEditMode(bool bEdit)
         {
-            // The flag is inverted: entering edit mode disables this card's hover and fold
-            // handling. The entries themselves receive the edit flag unchanged.
+            // Entering edit mode disables this card's hover and fold handling. The entries
+            // themselves receive the edit flag unchanged.
             bEnabled = !bEdit;
 
             if (triggerActionCompList == null)
                 return;
 
             foreach(TriggerActionComponent tac in triggerActionCompList)
-                tac.SetEnabled(bEdit);
+                tac.SetEditMode(bEdit);
 
             SetElementStatusDim();
         }

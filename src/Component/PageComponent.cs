@@ -93,7 +93,7 @@ namespace TriggerActionsViewer.Component
 		private bool bExpandedEventBox = false;
 
 		/// <summary>
-		/// Cleared by SetEnabled(true). While it is false, the mouse handlers and the expand button
+		/// Cleared by SetEditMode(true). While it is false, the mouse handlers and the expand button
 		/// return at once.
 		/// </summary>
 		private bool bEnabled = true;
@@ -537,18 +537,18 @@ namespace TriggerActionsViewer.Component
 		{
 			ContextMenu cm = new ContextMenu();
 
-			MenuItem addTriggerActioin = new MenuItem();
-			TextBlock addTriggerActionText = new TextBlock();
-			addTriggerActionText.Text = Application.Current.FindResource("COM_MIV_SID_PAGEADD").ToString();
-			addTriggerActionText.TextTrimming = TextTrimming.CharacterEllipsis;
-			addTriggerActionText.ToolTip = addTriggerActionText.Text;
-			addTriggerActioin.Header = addTriggerActionText;
+			MenuItem addPage = new MenuItem();
+			TextBlock addPageText = new TextBlock();
+			addPageText.Text = Application.Current.FindResource("COM_MIV_SID_PAGEADD").ToString();
+			addPageText.TextTrimming = TextTrimming.CharacterEllipsis;
+			addPageText.ToolTip = addPageText.Text;
+			addPage.Header = addPageText;
 			
-			cm.Items.Add(addTriggerActioin);
+			cm.Items.Add(addPage);
 			
 			if(addPageComponentHandler != null)
 			{
-				addPageComponentHandler(addTriggerActioin);
+				addPageComponentHandler(addPage);
 			}
 			
 			MenuItem addElement = new MenuItem();
@@ -915,11 +915,10 @@ namespace TriggerActionsViewer.Component
 
 						
 		/// <summary>
-		/// The flag is inverted: passing true (edit mode elsewhere) disables this card and its
-		/// rows, then dims it. If either row list is null, the method returns early and the card is
-		/// not dimmed.
+		/// Passing true (edit mode elsewhere) disables this card and its rows, then dims it. If
+		/// either row list is null, the method returns early and the card is not dimmed.
 		/// </summary>
-		public void SetEnabled(bool bEdit)
+		public void SetEditMode(bool bEdit)
 		{
 			bEnabled = !bEdit;
 			if(triggerActionCompList == null)
@@ -927,7 +926,7 @@ namespace TriggerActionsViewer.Component
 
 			foreach(TriggerActionComponent tc in triggerActionCompList)
 			{
-				tc.SetEnabled(bEdit);
+				tc.SetEditMode(bEdit);
 			}
 
 			if(elementComponentList == null)
@@ -935,7 +934,7 @@ namespace TriggerActionsViewer.Component
 
 			foreach(ElementComponent ec in elementComponentList)
 			{
-				ec.SetEnabled(bEdit);
+				ec.SetEditMode(bEdit);
 			}
 
 			SetPageComponentStatusDim();
@@ -1051,7 +1050,7 @@ namespace TriggerActionsViewer.Component
 		/// Stores the size of the parent canvas used for clamping. Until it is called both values
 		/// are 0, so any placement clamps to 0.
 		/// </summary>
-		public void GetMainCanvasWidthAndHeight(double w, double h)
+		public void SetMainCanvasWidthAndHeight(double w, double h)
 		{
 			mainCanvasWidth = w;
 			mainCanvasHeight = h;

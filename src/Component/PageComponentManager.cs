@@ -254,15 +254,15 @@ namespace TriggerActionsViewer.Component
                 {
                     TriggerActionData tad = tacompList[j].GetLinkedTriggerAction();
 
-                    string targetUUID = tad.GetTargetPageName();
-                    PageComponent find_item = PageCompList.Find(c => c.GetLinkedCompName() == targetUUID);
+                    string targetName = tad.GetTargetPageName();
+                    PageComponent targetPageComp = PageCompList.Find(c => c.GetLinkedCompName() == targetName);
 
-                    if(find_item != null)
+                    if(targetPageComp != null)
                     {
-                        find_item._refNum++;
-                        if (find_item._refNum > 100)
+                        targetPageComp._refNum++;
+                        if (targetPageComp._refNum > 100)
                         {
-                            find_item._refNum = 100;
+                            targetPageComp._refNum = 100;
                         }
                     }
                 }

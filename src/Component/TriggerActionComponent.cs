@@ -103,11 +103,10 @@ namespace TriggerActionsViewer.Component
         }
 
         /// <summary>
-        /// The argument means "editing", so true disables mouse feedback and removes the context
-        /// menu, and false restores both. Either way the item ends in the dim colours, even when it
-        /// is being re-enabled.
+        /// True (editing) disables mouse feedback and removes the context menu, and false restores
+        /// both. Either way the item ends in the dim colours, even when it is being re-enabled.
         /// </summary>
-        public void SetEnabled(bool bEdit)
+        public void SetEditMode(bool bEdit)
         {
             bEnabled = !bEdit;
 
@@ -521,14 +520,15 @@ namespace TriggerActionsViewer.Component
         }
 
         /// <summary>
-        /// Animates Canvas.Top between yPos and v over 0.25 s. Hiding uses FillBehavior.Stop, so at
-        /// the end the local Top value, normally yPos, takes effect again. Showing holds at v,
-        /// which overrides later UpdateBaseCanvasTop calls until the animation is removed.
+        /// Animates Canvas.Top between yPos and hidePosition over 0.25 s. Hiding uses
+        /// FillBehavior.Stop, so at the end the local Top value, normally yPos, takes effect again.
+        /// Showing holds at hidePosition, which overrides later UpdateBaseCanvasTop calls until the
+        /// animation is removed.
         /// </summary>
-        public void ShowHideAnimation(bool bShow, double v)
+        public void ShowHideAnimation(bool bShow, double hidePosition)
         {
-            SineEase easeIn = new SineEase();
-            easeIn.EasingMode = EasingMode.EaseInOut;
+            SineEase ease = new SineEase();
+            ease.EasingMode = EasingMode.EaseInOut;
 
             DoubleAnimation da = new DoubleAnimation();
             // Raised on each animation tick so the owner can redraw things that depend on this
@@ -536,20 +536,20 @@ namespace TriggerActionsViewer.Component
             da.CurrentTimeInvalidated += new EventHandler(Da_CurrentTimeInvalidated);
             da.Completed += new EventHandler(Da_Completed);
 
-            da.EasingFunction = easeIn;
+            da.EasingFunction = ease;
             da.Duration = new Duration(TimeSpan.FromSeconds(0.25));
 
             if (!bShow)   //  hide
             {
                 da.FillBehavior = FillBehavior.Stop;
-                da.From = v;
+                da.From = hidePosition;
                 da.To = yPos;
             }
             else         // show
             {
                 da.FillBehavior = FillBehavior.HoldEnd;
                 da.From = yPos;
-                da.To = v;
+                da.To = hidePosition;
             }
 
             baseCanvas.BeginAnimation(Canvas.TopProperty, da);
@@ -648,10 +648,10 @@ namespace TriggerActionsViewer.Component
             {
                 if (edit_int_triggerComboBox.SelectedItem != null)
                 {
-                    string actionName = ((ComboBoxItem)edit_int_triggerComboBox.SelectedItem).Name.ToString();
+                    string triggerName = ((ComboBoxItem)edit_int_triggerComboBox.SelectedItem).Name.ToString();
 
-                    triggerTextBlock.Text = actionName;
-                    linkedTriggerAction.SetTriggerName(actionName);
+                    triggerTextBlock.Text = triggerName;
+                    linkedTriggerAction.SetTriggerName(triggerName);
                 }
 
                 baseCanvas.Children.Remove(edit_int_triggerComboBox);

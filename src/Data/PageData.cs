@@ -168,7 +168,7 @@ namespace TriggerActionsViewer.Data
             if (pageList == null) return;
 
             XElement name;
-            string type, keyFrame;
+            string type, indexText;
             int index = 0;
 
             // Count() and ElementAt() enumerate again on each step, so reading n pages costs about
@@ -177,9 +177,9 @@ namespace TriggerActionsViewer.Data
             {
                 XElement page = pageList.ElementAt(i);
                 type = UtilsString.GetAttributeString(page, "type");
-                keyFrame = UtilsString.GetAttributeString(page, "index");
+                indexText = UtilsString.GetAttributeString(page, "index");
                 // If the "index" attribute does not parse, TryParse sets index to 0.
-                int.TryParse(keyFrame, out index);
+                int.TryParse(indexText, out index);
 
                 name = page.Element("Name");
                 ReadEventandElementList(page, type, index, name);
@@ -305,7 +305,7 @@ namespace TriggerActionsViewer.Data
             for (int i = 0; i < EventList.Count(); i++)
             {
                 XElement Event = EventList.ElementAt(i);
-                string type_attr = UtilsString.GetAttributeString(Event, "Name");
+                string eventName_attr = UtilsString.GetAttributeString(Event, "Name");
                 string category_attr = UtilsString.GetAttributeString(Event, "type");
 
                 IEnumerable<XElement> elementItemList = Event.Elements(eventListName);
@@ -385,7 +385,7 @@ namespace TriggerActionsViewer.Data
                         if (srcEleType == "Page")
                         {
                             TriggerActionData ta = new
-                                TriggerActionData(eventName, type_attr, category_attr, name_attr, srcPageName, null, null,
+                                TriggerActionData(eventName, eventName_attr, category_attr, name_attr, srcPageName, null, null,
                                               target_textTargetPage, target_textTargetElement,
                                               paramsDataRecvBool, params_param_textParam,
                                               key_textevent, action_textAction, action_AnimationBool, action_AnimationDuration, action_AnimationEasing);
@@ -394,7 +394,7 @@ namespace TriggerActionsViewer.Data
                         else
                         {
                             TriggerActionData ta = new
-                                TriggerActionData(eventName, type_attr, category_attr, name_attr, srcPageName, srcEleName, srcEleType,
+                                TriggerActionData(eventName, eventName_attr, category_attr, name_attr, srcPageName, srcEleName, srcEleType,
                                               target_textTargetPage, target_textTargetElement,
                                               paramsDataRecvBool, params_param_textParam,
                                               key_textevent, action_textAction, action_AnimationBool, action_AnimationDuration, action_AnimationEasing);

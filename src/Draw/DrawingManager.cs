@@ -191,7 +191,7 @@ namespace TriggerActionsViewer.Draw
             // Pages clamp their positions to this size, so it is handed on before the first layout.
             foreach (PageComponent pageComp in pageCompList)
             {
-                pageComp.GetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
+                pageComp.SetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
             }
             // The starting circle set before the size was known was clamped to (0,0); set it again.
             pageCompMgr.SetPageComponentPosition();
@@ -620,24 +620,24 @@ namespace TriggerActionsViewer.Draw
             }
         }
 
-        void RegisterEvent(PageComponent cb)
+        void RegisterEvent(PageComponent pageComp)
         {
             //Register if space moved or zoom 
-            cb.RegisterUpdateCubicCurveHandler(DrawLines);
+            pageComp.RegisterUpdateCubicCurveHandler(DrawLines);
           
             //Register if mouse enter page component
-            cb.RegisterUpdateMouseEnterPageComponentHandler(SetMouseEnterPageComponentProperty);
+            pageComp.RegisterUpdateMouseEnterPageComponentHandler(SetMouseEnterPageComponentProperty);
 
             //Register if mouse leave page component
-            cb.RegisterUpdateMouseLeavePageComponentHandler(SetMouseLeavePageComponentProperty);
+            pageComp.RegisterUpdateMouseLeavePageComponentHandler(SetMouseLeavePageComponentProperty);
 
             //Register if mouse click page component
-            cb.RegisterUpdateSelectedPageComponentHandler(SetSelectPageComponentProperty);
+            pageComp.RegisterUpdateSelectedPageComponentHandler(SetSelectPageComponentProperty);
 
             //Register if mouse click add page menu component
-            cb.RegisterAddPageComponentHandler(SetMenuItemForAddPage);
+            pageComp.RegisterAddPageComponentHandler(SetMenuItemForAddPage);
            
-            foreach (TriggerActionComponent ta in cb.GetTriggerObjectList())
+            foreach (TriggerActionComponent ta in pageComp.GetTriggerObjectList())
             {
                 ta.RegisterUpdateMouseEnterTriggerObjectHandler(SetMouseEnterTriggerObjectProperty);
                 ta.RegisterUpdateMouseLeaveTriggerObjectHandler(SetMouseLeaveTriggerObjectProperty);
@@ -647,11 +647,11 @@ namespace TriggerActionsViewer.Draw
                 ta.RegisterEditTriggerObjectHandler(EditTriggerObject);
             }
 
-            if (cb.GetElementComponentList() == null)
+            if (pageComp.GetElementComponentList() == null)
             {
                 return;
             }
-            foreach (ElementComponent eleComp in cb.GetElementComponentList())
+            foreach (ElementComponent eleComp in pageComp.GetElementComponentList())
             {
                 eleComp.RegisterUpdateMouseEnterElementComponentHandler(SetMouseEnterElementComponentProperty);
                 foreach (TriggerActionComponent ta in eleComp.GetTriggerActionCompList())
@@ -1437,7 +1437,7 @@ namespace TriggerActionsViewer.Draw
         {
             foreach (PageComponent pageComp in pageCompList)
             {
-                pageComp.SetEnabled(bEdit);
+                pageComp.SetEditMode(bEdit);
                 foreach (DrawingData dd in drawingDataList)
                 {
                     curveMgr.SetColor(dimC, dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count, false);
@@ -3439,14 +3439,14 @@ namespace TriggerActionsViewer.Draw
         private void SendMessageToPlayerPreview(bool bEventMsg, string eventMSG = null)
         {
             string msgStr = null;
-            IntPtr IP;
+            IntPtr dwData;
 
             // Event previews and page selections go out with different message codes. A page
             // selection sends the selected page index as text.
             if (bEventMsg)
             {
                 msgStr = eventMSG;
-                IP = (IntPtr)1030;
+                dwData = (IntPtr)1030;
             }
             else
             {
@@ -3455,10 +3455,10 @@ namespace TriggerActionsViewer.Draw
                     return;
                 }
                 msgStr = pageCompMgr.SelectedPageComp.GetLinkedPageCompIndex().ToString();
-                IP = (IntPtr)1029;
+                dwData = (IntPtr)1029;
             }
 
-            SendMessageToPlayer(IP, msgStr);
+            SendMessageToPlayer(dwData, msgStr);
         }
 
         public Point GetMaxPosOfPageComponents()
@@ -3576,7 +3576,7 @@ namespace TriggerActionsViewer.Draw
                     if (((TextBlock)mi.Header).Text == pd.GetPageName())
                     {
                         PageComponent pc = new PageComponent(pd,fileName);
-                        pc.GetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
+                        pc.SetMainCanvasWidthAndHeight(mainCanvas.Width, mainCanvas.Height);
                         pageCompList.Add(pc);
                         mainCanvas.Children.Add(pc.GetBackgroundCanvas());
                         RegisterEvent(pc);

@@ -49,10 +49,9 @@ namespace TriggerActionsViewer.ToolBar
 
         }
         /// <summary>
-        /// Despite its name, true enables and false disables the toolbar buttons, the wheel zoom
-        /// and the slider.
+        /// True enables and false disables the toolbar buttons, the wheel zoom and the slider.
         /// </summary>
-        public void SetDisableMouseEvent(bool b)
+        public void SetEnableMouseEvent(bool b)
         {
             bEnableMouseEvt = b;
             zoomSlider.IsEnabled = b;
@@ -68,36 +67,36 @@ namespace TriggerActionsViewer.ToolBar
             var converter = new BrushConverter();
             this.Background = (Brush)converter.ConvertFrom("#c7cace");
 
-            var T = new System.Windows.Controls.ColumnDefinition();
-            T.Width = new GridLength(1, GridUnitType.Star); // 열 T (여백)
-            var TT = new System.Windows.Controls.ColumnDefinition();
-            TT.Width = new GridLength(40);
-            var TTT = new System.Windows.Controls.ColumnDefinition();
-            TTT.Width = new GridLength(40);
-            var TTTT = new System.Windows.Controls.ColumnDefinition();
-            TTTT.Width = new GridLength(30);
-            var TTTTT = new System.Windows.Controls.ColumnDefinition();
+            var spacerColumn = new System.Windows.Controls.ColumnDefinition();
+            spacerColumn.Width = new GridLength(1, GridUnitType.Star); // 열 spacerColumn (여백)
+            var previewColumn = new System.Windows.Controls.ColumnDefinition();
+            previewColumn.Width = new GridLength(40);
+            var arrangeColumn = new System.Windows.Controls.ColumnDefinition();
+            arrangeColumn.Width = new GridLength(40);
+            var zoomOutColumn = new System.Windows.Controls.ColumnDefinition();
+            zoomOutColumn.Width = new GridLength(30);
+            var sliderColumn = new System.Windows.Controls.ColumnDefinition();
             // 124 fits the 116 px slider plus its 8 px right margin.
-            TTTTT.Width = new GridLength(124);
-            var TTTTTTT = new System.Windows.Controls.ColumnDefinition();
-            TTTTTTT.Width = new GridLength(34);
-            var TTTTTTTT = new System.Windows.Controls.ColumnDefinition();
+            sliderColumn.Width = new GridLength(124);
+            var zoomInColumn = new System.Windows.Controls.ColumnDefinition();
+            zoomInColumn.Width = new GridLength(34);
+            var zoomTextColumn = new System.Windows.Controls.ColumnDefinition();
             // Auto column stays zero wide because CreateZoomTextBlock is never called from the
             // constructor.
-            TTTTTTTT.Width = GridLength.Auto;
-            var TTTTTTTTT = new System.Windows.Controls.ColumnDefinition();
-            TTTTTTTTT.Width = new GridLength(40);
-            this.ColumnDefinitions.Add(T);
-            this.ColumnDefinitions.Add(TT);
-            this.ColumnDefinitions.Add(TTT);
-            this.ColumnDefinitions.Add(TTTT);
-            this.ColumnDefinitions.Add(TTTTT);
-            this.ColumnDefinitions.Add(TTTTTTT);
-            this.ColumnDefinitions.Add(TTTTTTTT);
-            this.ColumnDefinitions.Add(TTTTTTTTT);
-            var R = new System.Windows.Controls.RowDefinition();
-            R.Height = new GridLength(34);
-            this.RowDefinitions.Add(R);
+            zoomTextColumn.Width = GridLength.Auto;
+            var fitColumn = new System.Windows.Controls.ColumnDefinition();
+            fitColumn.Width = new GridLength(40);
+            this.ColumnDefinitions.Add(spacerColumn);
+            this.ColumnDefinitions.Add(previewColumn);
+            this.ColumnDefinitions.Add(arrangeColumn);
+            this.ColumnDefinitions.Add(zoomOutColumn);
+            this.ColumnDefinitions.Add(sliderColumn);
+            this.ColumnDefinitions.Add(zoomInColumn);
+            this.ColumnDefinitions.Add(zoomTextColumn);
+            this.ColumnDefinitions.Add(fitColumn);
+            var row = new System.Windows.Controls.RowDefinition();
+            row.Height = new GridLength(34);
+            this.RowDefinitions.Add(row);
         }
         private void CreatePlayerPreviewImage()
         {

@@ -285,16 +285,16 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
         /// Same merge as LoadElementActionInfo, but for triggers. TriggerInputType is kept per
         /// element and is not inherited from Common.
         /// </summary>
-        private void LoadElementTriggerInfo(XElement elementActionInfo)
+        private void LoadElementTriggerInfo(XElement elementTriggerInfo)
         {
 
-            if (elementActionInfo == null)
+            if (elementTriggerInfo == null)
             {
                 return;
             }
 
             // 먼저 Common 부터 파싱
-            IEnumerable<XElement> elements = elementActionInfo.Elements("Element");
+            IEnumerable<XElement> elements = elementTriggerInfo.Elements("Element");
 
             XElement commonItem = null;
             if (elements != null)
