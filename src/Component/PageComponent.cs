@@ -480,9 +480,9 @@ namespace TriggerActionsViewer.Component
 			pageNameBG.Width = PageComponent.pagePaddingLeft + PageComponent.thumbnailAreaWidth + PageComponent.pagePaddingRight;
 			pageNameBG.Height = PageComponent.nameAreaHeight;
 
-			// -12 cancels pagePaddingLeft so the bar spans the full card width, while the text and
-			// icon keep the padded coordinates.
-			Canvas.SetLeft(pageNameBG, -12);
+			// Shifting back by pagePaddingLeft lets the bar span the full card width, while the text
+			// and icon keep the padded coordinates.
+			Canvas.SetLeft(pageNameBG, -pagePaddingLeft);
 			Canvas.SetTop(pageNameBG, 0);
 			pageNameCanvas.Children.Add(pageNameBG);
 

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using TriggerActionsViewer.Communication;
 using TriggerActionsViewer.Component;
 using TriggerActionsViewer.Curve;
 using TriggerActionsViewer.Data;
@@ -3446,7 +3447,7 @@ namespace TriggerActionsViewer.Draw
             if (bEventMsg)
             {
                 msgStr = eventMSG;
-                dwData = (IntPtr)1030;
+                dwData = (IntPtr)WMCommunication.EXT_EVT_PROC_EVENT;
             }
             else
             {
@@ -3455,7 +3456,7 @@ namespace TriggerActionsViewer.Draw
                     return;
                 }
                 msgStr = pageCompMgr.SelectedPageComp.GetLinkedPageCompIndex().ToString();
-                dwData = (IntPtr)1029;
+                dwData = (IntPtr)WMCommunication.EXT_EVT_PROC_PAGE;
             }
 
             SendMessageToPlayer(dwData, msgStr);
