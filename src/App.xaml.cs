@@ -24,8 +24,7 @@ namespace TriggerActionsViewer
             if (e.Args.Count() > 0)
             {
                 int selectedPageIndex = 0;
-                bool bResult = Int32.TryParse(e.Args[0], out selectedPageIndex);
-                if (bResult)
+                if (Int32.TryParse(e.Args[0], out selectedPageIndex))
                 {
                     Application.Current.Properties["SelectedPageIndex"] = selectedPageIndex;
                     UserLog.GetInstance().InfLog("Received_MSG_SelectedPageIndex : " + selectedPageIndex);
@@ -38,7 +37,6 @@ namespace TriggerActionsViewer
             }
 
             /* Read Language Info */
-            string cult = Thread.CurrentThread.CurrentCulture.ToString();
 
             // Read from HKEY_CLASSES_ROOT. When the key is missing, both values stay 0 and the US
             // default is chosen.

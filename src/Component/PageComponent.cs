@@ -409,7 +409,7 @@ namespace TriggerActionsViewer.Component
 			pageNameCanvas.Children.Add(inputEllipse);
 
 			inputRect = new Rectangle();
-			inputRect.Fill = new SolidColorBrush(pageColor); ;
+			inputRect.Fill = new SolidColorBrush(pageColor);
 			inputRect.OpacityMask = new ImageBrush(UtilsFile.CreateBitmapImageFromPath(UtilsFile.GetResourcesPath("Resources/Images/event_input_dim.png")));
 			inputRect.Width = inputRectWidth - 4;
 			inputRect.Height = inputRectWidth - 4;
@@ -438,8 +438,7 @@ namespace TriggerActionsViewer.Component
 		{
 			if(baseCanvas.ContextMenu != null)
 			{
-				ContextMenu cm = baseCanvas.ContextMenu;
-				cm.LayoutTransform = new ScaleTransform(z, z);
+				baseCanvas.ContextMenu.LayoutTransform = new ScaleTransform(z, z);
 			}
 			
 
@@ -1061,10 +1060,7 @@ namespace TriggerActionsViewer.Component
 		/// </summary>
 		public void SetBackgroundLeft(double l)
 		{
-			bool bIsNaN = false;
-			bIsNaN = Double.IsNaN(baseCanvas.Width);
-
-			if(bIsNaN == false)
+			if(Double.IsNaN(baseCanvas.Width) == false)
 			{
 				if (l + baseCanvas.Width > mainCanvasWidth)
 				{
@@ -1096,10 +1092,7 @@ namespace TriggerActionsViewer.Component
 		/// </summary>
 		public void SetBackgroundTop(double t)
 		{
-			bool bIsNaN = false;
-			bIsNaN = Double.IsNaN(baseCanvas.Height);
-
-			if(bIsNaN == false)
+			if(Double.IsNaN(baseCanvas.Height) == false)
 			{
 				if (t + baseCanvas.Height > mainCanvasHeight)
 				{

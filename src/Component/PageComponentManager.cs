@@ -59,8 +59,7 @@ namespace TriggerActionsViewer.Component
                 iPageIndex = (uint)SelectedPageComp.GetLinkedPageCompIndex();
             else
             {
-                int tempPageIndex = (int)(Application.Current.Properties["SelectedPageIndex"]);
-                iPageIndex = ((uint)tempPageIndex);
+                iPageIndex = (uint)(int)Application.Current.Properties["SelectedPageIndex"];
             }
             return iPageIndex;
         }
@@ -90,12 +89,10 @@ namespace TriggerActionsViewer.Component
             // A page is shown if it or one of its elements has a trigger action, or if any page or
             // element elsewhere targets it. Pages with no link in either direction get no
             // component.
-            bool bCreate = false;
             // 페이지에 triggerAction이 있으면 생성
             if(pd.GetTriggerActionDataList() != null && pd.GetTriggerActionDataList().Count > 0)
             {
-                bCreate = true;
-                return bCreate;
+                return true;
             }
             // 페이지에 엘리멘트가 있고 엘리먼트에 triggerAction이 있으면 생성
             if(pd.GetElementDataList() != null)
@@ -104,8 +101,7 @@ namespace TriggerActionsViewer.Component
                 {
                     if(ed.GetTriggerActionDataList() != null && ed.GetTriggerActionDataList().Count > 0)
                     {
-                        bCreate = true;
-                        return bCreate;
+                        return true;
                     }
                 }
             }
@@ -118,8 +114,7 @@ namespace TriggerActionsViewer.Component
                     {
                         if(tad.GetTargetPageName() == pd.GetPageName())
                         {
-                            bCreate = true;
-                            return bCreate;
+                            return true;
                         }
                     }
                 }
@@ -134,25 +129,22 @@ namespace TriggerActionsViewer.Component
                             {
                                 if (tad.GetTargetPageName() == pd.GetPageName())
                                 {
-                                    bCreate = true;
-                                    return bCreate;
+                                    return true;
                                 }
                             }
                         }
                     }
                 }
             }
-            return bCreate;
+            return false;
         }
         // 뷰어에 표시할 엘리멘트 컴포넌트를 생성할지 판독
         private bool CheckEleCompCreating(PageData pd, ElementData ed)
         {
-            bool bCreate = false;
             // 엘리먼트에 트리거액션이 있으면 생성
             if(ed.GetTriggerActionDataList() != null && ed.GetTriggerActionDataList().Count > 0)
             {
-                bCreate = true;
-                return bCreate;
+                return true;
             }
             // 엘리먼트가 타겟인 트리거액션이 있으면 생성
             foreach(PageData curPageData in pageDataList)
@@ -166,8 +158,7 @@ namespace TriggerActionsViewer.Component
                         // bring in that page's elements.
                         if(tad.GetTargetElementName() != null && tad.GetTargetPageName() == pd.GetPageName() && tad.GetTargetElementName() == ed.GetElementName())
                         {
-                            bCreate = true;
-                            return bCreate;
+                            return true;
                         }
                     }
                 }
@@ -181,15 +172,14 @@ namespace TriggerActionsViewer.Component
                             {
                                 if (tad.GetTargetElementName() != null && tad.GetTargetPageName() == pd.GetPageName() && tad.GetTargetElementName() == ed.GetElementName())
                                 {
-                                    bCreate = true;
-                                    return bCreate;
+                                    return true;
                                 }
                             }
                         }
                     }
                 }
             }
-            return bCreate;
+            return false;
         }
         /// <summary>
         /// 

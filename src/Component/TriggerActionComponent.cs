@@ -245,10 +245,10 @@ namespace TriggerActionsViewer.Component
                     {
                         // Items store the trigger name in Name, so the match is against that
                         // string. If nothing matches, no item is selected.
-                        string triggerName = ((ComboBoxItem)edit_int_triggerComboBox.Items[i]).Name.ToString();
+                        string triggerName = ((ComboBoxItem)edit_int_triggerComboBox.Items[i]).Name;
 
                         if (triggerName == linkedTriggerAction.GetTriggerName())
-                            edit_int_triggerComboBox.SelectedItem = (ComboBoxItem)edit_int_triggerComboBox.Items[i];
+                            edit_int_triggerComboBox.SelectedItem = edit_int_triggerComboBox.Items[i];
 
                     }
                 }
@@ -648,7 +648,7 @@ namespace TriggerActionsViewer.Component
             {
                 if (edit_int_triggerComboBox.SelectedItem != null)
                 {
-                    string triggerName = ((ComboBoxItem)edit_int_triggerComboBox.SelectedItem).Name.ToString();
+                    string triggerName = ((ComboBoxItem)edit_int_triggerComboBox.SelectedItem).Name;
 
                     triggerTextBlock.Text = triggerName;
                     linkedTriggerAction.SetTriggerName(triggerName);

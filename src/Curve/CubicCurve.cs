@@ -235,8 +235,6 @@ namespace TriggerActionsViewer.Curve
         {
             Point start, end;
             GetStartEndPointsFromFrameworkElements(bSameSrcTargetPage, out start, out end);
-            // distance is not used afterwards.
-            var distance = Utils.GetDistance(start, end);
             Point pc1, pc2;
             Utils.GetControlPointsFromOrder(_order, start, end, _controlDiff, out pc1, out pc2, bSameSrcTargetPage);
 
@@ -420,7 +418,6 @@ namespace TriggerActionsViewer.Curve
         /// </summary>
         public CubicCurve FindCurveFromList(FrameworkElement srcP, FrameworkElement srcE, FrameworkElement targetP, FrameworkElement targetE, int order)
         {
-            CubicCurve cubicCurve = null;
             foreach (var cc in _cubicCurveList)
             {
                 if (cc._srcPage == srcP &&
@@ -432,7 +429,7 @@ namespace TriggerActionsViewer.Curve
                     return cc;
                 }
             }            
-            return cubicCurve;
+            return null;
         }
     }    
 }

@@ -971,8 +971,7 @@ namespace TriggerActionsViewer.Draw
                         {
                             if (linkedTA.GetTargetElementName() != null && eleComp.GetElementName() == linkedTA.GetTargetElementName())
                             {
-                                ElementComponent ee = eleComp;
-                                ee.SetElementStatusTargeted();
+                                eleComp.SetElementStatusTargeted();
                             }
                         }
 
@@ -2498,7 +2497,7 @@ namespace TriggerActionsViewer.Draw
                 edit_actionName = ta.GetActionName();
             }else
             {
-                edit_actionName = (((ComboBoxItem)cb.SelectedItem).Name).ToString();
+                edit_actionName = ((ComboBoxItem)cb.SelectedItem).Name;
             }
 
             cb.ToolTip = ((ComboBoxItem)cb.SelectedItem).Content.ToString();
@@ -2555,8 +2554,6 @@ namespace TriggerActionsViewer.Draw
             }
 
             SetEditActionCanvasHeight();
-
-            bFirst = false;//Set false
         }
 
         void InitActionParamGrid()
@@ -2634,7 +2631,7 @@ namespace TriggerActionsViewer.Draw
                 cb.Items.Add(cbi);
                 if (initParam != null)
                 {
-                     if (cbi.Name.ToString() == initParam)
+                     if (cbi.Name == initParam)
                      {
                          cb.SelectedItem = cbi;
                      }
@@ -2980,7 +2977,7 @@ namespace TriggerActionsViewer.Draw
                 StackPanel st = edit_ActionParamsGrid.Children[i] as StackPanel;
                 if (cb != null)
                 {
-                    string param = (((ComboBoxItem)cb.SelectedItem).Name).ToString();
+                    string param = ((ComboBoxItem)cb.SelectedItem).Name;
                     edit_actionParams.Add(param);
                 }
                 else if (tb != null)
@@ -3262,10 +3259,10 @@ namespace TriggerActionsViewer.Draw
             {
                 for (int i = 0; i < cb.Items.Count; i++)
 			    {
-                     string name = ((System.Windows.Controls.ComboBoxItem)(cb.Items[i])).Name.ToString();
+                     string name = ((ComboBoxItem)cb.Items[i]).Name;
                     if (name == easing)
                     {
-                        cb.SelectedItem = (System.Windows.Controls.ComboBoxItem)(cb.Items[i]);
+                        cb.SelectedItem = cb.Items[i];
                         cb.ToolTip = ((ComboBoxItem)cb.SelectedItem).Content.ToString();
                     }
 			    }
@@ -3320,8 +3317,7 @@ namespace TriggerActionsViewer.Draw
                 return;
             }
            
-            string easeMode = (((ComboBoxItem)cb.SelectedItem).Name).ToString();
-            edit_AniEasingMode = easeMode;
+            edit_AniEasingMode = ((ComboBoxItem)cb.SelectedItem).Name;
 
             cb.ToolTip = ((ComboBoxItem)cb.SelectedItem).Content.ToString();
         }

@@ -18,7 +18,7 @@ namespace TriggerActionsViewer.Utils
 
             if (_node.Attribute(item) != null)
             {
-                return Convert.ToString(_node.Attribute(item).Value);
+                return _node.Attribute(item).Value;
             }
             return null;
         }
@@ -46,7 +46,7 @@ namespace TriggerActionsViewer.Utils
 
                     return Convert.ToString(_node.Element(item).FirstNode);
                 }
-                return Convert.ToString(_node.Element(item).Value);
+                return _node.Element(item).Value;
             }
             return null;
         }

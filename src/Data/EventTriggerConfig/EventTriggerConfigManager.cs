@@ -161,7 +161,7 @@ namespace TriggerActionsViewer.Data.EventTriggerConfig
                                                 p.Element("InputType") != null ? p.Element("InputType").Value : null,
                                                 p.Element("Unit") != null ? p.Element("Unit").Value : null,
                                                 p.Element("Minimum") != null ? p.Element("Minimum").Value : null,
-                                                p.Element("Maximum") != null ? p.Element("Maximum").Value : null)).ToList(); ;
+                                                p.Element("Maximum") != null ? p.Element("Maximum").Value : null)).ToList();
 
                 }
 
