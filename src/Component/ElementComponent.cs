@@ -57,7 +57,7 @@ namespace TriggerActionsViewer.Component
         public ElementComponent(
             ElementData ed,
             Canvas c,
-            int evtCountofPage,
+            int evtCountOfPage,
             double top,
             Color color
             )
@@ -67,7 +67,7 @@ namespace TriggerActionsViewer.Component
             eleTypeID = ed.GetElementTypeID();
             eleName = ed.GetElementName();
            
-            eventCountOfPage = evtCountofPage;
+            eventCountOfPage = evtCountOfPage;
             eleCompsHeight = top;
 
             elementColor = GetElementColor(color);
@@ -384,7 +384,7 @@ namespace TriggerActionsViewer.Component
             // This runs before the removal so that, in save-edit mode, the element already holds
             // its own copy of the list. The entry is then removed from that copy, and the list
             // object it was copied from is left untouched.
-            SetElementEditmode(to);
+            SetElementEditMode(to);
             
             TriggerActionData tad = to.GetLinkedTriggerAction();
             if (tad == null)
@@ -399,7 +399,7 @@ namespace TriggerActionsViewer.Component
         }
         private void EditTriggerObject(TriggerActionComponent to)
         {
-            SetElementEditmode(to);
+            SetElementEditMode(to);
         }
 
         public void SetEditMode(bool bEdit)
@@ -438,7 +438,7 @@ namespace TriggerActionsViewer.Component
                 updateElementPositionHandler(this, true);
         }
 
-        public void SetElementEditmode(TriggerActionComponent to)
+        public void SetElementEditMode(TriggerActionComponent to)
         {
             bool bEdit = to.GetSaveEditMode();
 

@@ -869,7 +869,7 @@ namespace TriggerActionsViewer.Component
 		/// than the one the page was loaded with. The index pairing assumes that rows and data are
 		/// still in the same order and count.
 		/// </summary>
-		public void SetPageEditmode(TriggerActionComponent to)
+		public void SetPageEditMode(TriggerActionComponent to)
 		{
 			bool isFirstEditTrigger = to.GetSaveEditMode();
 			linkedPageData.SetbEdited(true);
@@ -894,7 +894,7 @@ namespace TriggerActionsViewer.Component
 
 			// Must run before the Remove call below, because it is what creates
 			// triggerActionDataList_Edit.
-			SetPageEditmode(to);
+			SetPageEditMode(to);
 			
 			TriggerActionData tad = to.GetLinkedTriggerAction();
 			if(tad == null)
@@ -909,7 +909,7 @@ namespace TriggerActionsViewer.Component
 
 		private void EditTriggerObject(TriggerActionComponent to)
 		{
-			SetPageEditmode(to);
+			SetPageEditMode(to);
 		}
 
 						

@@ -90,7 +90,7 @@ namespace TriggerActionsViewer.Component
 
             CreateBackgroundRect();
             CreateTriggerTypeIconImage();
-            CreateStartPointofTriggerObj();
+            CreateStartPointOfTriggerObj();
             CreateTextBlockOfTriggerObj(linkedTriggerAction.GetTriggerName());
             CreateDivisionLine();
 
@@ -145,9 +145,9 @@ namespace TriggerActionsViewer.Component
             }
         }
 
-        public void EnableEditMenuItem(bool bEditmode)
+        public void EnableEditMenuItem(bool bEditMode)
         {
-            mi_Edit.IsEnabled = !bEditmode;
+            mi_Edit.IsEnabled = !bEditMode;
         }
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace TriggerActionsViewer.Component
             baseCanvas.Children.Add(triggerTypeIcon);
         }
 
-        private void CreateStartPointofTriggerObj()
+        private void CreateStartPointOfTriggerObj()
         {
             startP = new Rectangle();
             startP.Fill = new SolidColorBrush(pageColor);

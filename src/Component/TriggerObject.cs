@@ -68,7 +68,7 @@ namespace TriggerActionsViewer.Component
             baseCanvas = new Canvas();
             CreateBackgroundRect();
             CreateTriggerTypeIconImage();
-            CreateStartPointofTriggerObj();
+            CreateStartPointOfTriggerObj();
             CreateTextBlockOfTriggerObj(linkedTriggerAction.GetTriggerName());
             CreateDivisionLine();
 
@@ -332,7 +332,7 @@ namespace TriggerActionsViewer.Component
             baseCanvas.Children.Add(triggerTypeIcon);
         }
 
-        private void CreateStartPointofTriggerObj()
+        private void CreateStartPointOfTriggerObj()
         {
             startP = new Rectangle();
             startP.Fill = new SolidColorBrush(pageColor);

@@ -182,11 +182,11 @@ namespace TriggerActionsViewer.Data
                 int.TryParse(indexText, out index);
 
                 name = page.Element("Name");
-                ReadEventandElementList(page, type, index, name);
+                ReadEventAndElementList(page, type, index, name);
             }
         }
 
-        private void ReadEventandElementList(XElement page, string type, int index, XElement name)
+        private void ReadEventAndElementList(XElement page, string type, int index, XElement name)
         {
             bool bnew = false;
             string pageName = UtilsString.GetElementString(name, "KeyFrame", false);

@@ -28,7 +28,7 @@ namespace TriggerActionsViewer.Draw
             public FrameworkElement targetFwPage;
             public FrameworkElement targetFwElement;
             public int count;
-            public string actionNameforUser;
+            public string actionNameForUser;
             public Color _color;
             public Boolean bSameSrcAndTargetPage;
         }
@@ -518,7 +518,7 @@ namespace TriggerActionsViewer.Draw
                         dd.targetFwElement = null;
                     }
                     
-                    dd.actionNameforUser = GetActionNameForUser(tad.GetActionName());
+                    dd.actionNameForUser = GetActionNameForUser(tad.GetActionName());
                     
                     dd._color = tac.GetTriggerActionCompColor();
                     
@@ -673,7 +673,7 @@ namespace TriggerActionsViewer.Draw
             foreach (DrawingData drawingData in drawingDataList)
             {
                 //Cubic Curve
-                curveMgr.Draw(drawingData.srcFwPage, drawingData.srcFwElement, drawingData.targetFwPage, drawingData.targetFwElement, drawingData.count, drawingData.actionNameforUser, drawingData.bSameSrcAndTargetPage);
+                curveMgr.Draw(drawingData.srcFwPage, drawingData.srcFwElement, drawingData.targetFwPage, drawingData.targetFwElement, drawingData.count, drawingData.actionNameForUser, drawingData.bSameSrcAndTargetPage);
 
                 //Set All Color
                 curveMgr.SetColor(drawingData._color, drawingData.srcFwPage, drawingData.srcFwElement, drawingData.targetFwPage, drawingData.targetFwElement, drawingData.count, false);
@@ -1397,7 +1397,7 @@ namespace TriggerActionsViewer.Draw
             //Update
             foreach (DrawingData dd in drawingDataList)
             {
-                curveMgr.Draw(dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count, dd.actionNameforUser, dd.bSameSrcAndTargetPage);
+                curveMgr.Draw(dd.srcFwPage, dd.srcFwElement, dd.targetFwPage, dd.targetFwElement, dd.count, dd.actionNameForUser, dd.bSameSrcAndTargetPage);
             }
         }
 
@@ -1433,7 +1433,7 @@ namespace TriggerActionsViewer.Draw
             }
         }
 
-        public void SetEditmodeToPageComponent(bool bEdit)
+        public void SetEditModeToPageComponent(bool bEdit)
         {
             foreach (PageComponent pageComp in pageCompList)
             {
@@ -1461,8 +1461,8 @@ namespace TriggerActionsViewer.Draw
             }
 
             // Every curve is dimmed first. Only the edited curve is recoloured in
-            // SetEditmodeStatus.
-            SetEditmodeToPageComponent(true);
+            // SetEditModeStatus.
+            SetEditModeToPageComponent(true);
 
             //Create Edit Target Rect 
             DrawingData dd = drawingDataList.Find(c => c.triggerActionData == editedTA);
@@ -1473,7 +1473,7 @@ namespace TriggerActionsViewer.Draw
                 return;
             }
 
-            SetEditmodeStatus(editedTAC, dd);
+            SetEditModeStatus(editedTAC, dd);
 
             bool bSamePage = false;
             if (editedTA.GetSourcePageName() == editedTA.GetTargetPageName())
@@ -1720,7 +1720,7 @@ namespace TriggerActionsViewer.Draw
             TriggerActionData ta = tac.GetLinkedTriggerAction();
 
             // Curves are dimmed again here, and the redraw below restores their real colours.
-            SetEditmodeToPageComponent(false);
+            SetEditModeToPageComponent(false);
             if (bSave)
             {
                 bool bEditing = CheckEditingTriggerActionComp(ta);
@@ -1760,7 +1760,7 @@ namespace TriggerActionsViewer.Draw
                            
                             dd.count = drawingDataList[k].count;
 
-                            dd.actionNameforUser = GetActionNameForUser(ta.GetActionName());
+                            dd.actionNameForUser = GetActionNameForUser(ta.GetActionName());
                            
                             dd._color = drawingDataList[k]._color;
 
@@ -1918,7 +1918,7 @@ namespace TriggerActionsViewer.Draw
             }
         }
 
-        void SetEditmodeStatus(TriggerActionComponent tac, DrawingData dd)
+        void SetEditModeStatus(TriggerActionComponent tac, DrawingData dd)
         {
             TriggerActionData ta = tac.GetLinkedTriggerAction();
 
