@@ -292,7 +292,7 @@ namespace TriggerActionsViewer.Component
         }
 
         Rectangle inputRect = null; 
-        Ellipse inputEs = null;
+        Ellipse inputEllipse = null;
         private void CreateElementNameCanvas()
         {
             nameCanvas = new Canvas();
@@ -546,12 +546,12 @@ namespace TriggerActionsViewer.Component
 
         public void RemoveInputPoint()
         {
-            if (inputEs != null && inputRect != null)
+            if (inputEllipse != null && inputRect != null)
             {
                 // The fields are cleared, so a later CreateInputPoint makes and adds new shapes.
-                nameCanvas.Children.Remove(inputEs);
+                nameCanvas.Children.Remove(inputEllipse);
                 nameCanvas.Children.Remove(inputRect);
-                inputEs = null;
+                inputEllipse = null;
                 inputRect = null;
             }
             
@@ -560,13 +560,13 @@ namespace TriggerActionsViewer.Component
         {
             // The ellipse is added before the rectangle so the coloured marker is drawn on top of
             // the white disc.
-            if (inputEs == null)
+            if (inputEllipse == null)
             {
-                inputEs = new Ellipse();
-                inputEs.Fill = Brushes.White;
-                inputEs.Width = inputRectWidth;
-                inputEs.Height = inputRectWidth;
-                nameCanvas.Children.Add(inputEs);
+                inputEllipse = new Ellipse();
+                inputEllipse.Fill = Brushes.White;
+                inputEllipse.Width = inputRectWidth;
+                inputEllipse.Height = inputRectWidth;
+                nameCanvas.Children.Add(inputEllipse);
             }
             if (inputRect == null)
             {
@@ -579,8 +579,8 @@ namespace TriggerActionsViewer.Component
             }
             // Placement is reapplied on every call. Both shapes are centred on (0, 18): the
             // 20-wide disc starts at (-10, 8), and the 16-wide marker starts at (-8, 10).
-            Canvas.SetLeft(inputEs, -10);
-            Canvas.SetTop(inputEs, 8);
+            Canvas.SetLeft(inputEllipse, -10);
+            Canvas.SetTop(inputEllipse, 8);
             Canvas.SetLeft(inputRect, -8);
             Canvas.SetTop(inputRect, 10);
         }
