@@ -194,16 +194,8 @@ namespace TriggerActionsViewer.Curve
         /// </summary>
         private static void GetPositionWithBaseCanvas(FrameworkElement fe, FrameworkElement baseComp, out double left, out double top)
         {
-            if (baseComp != null)
-            {
-                left = Canvas.GetLeft(fe) + Canvas.GetLeft(baseComp);
-                top = Canvas.GetTop(fe) + Canvas.GetTop(baseComp);
-            }
-            else
-            {
-                left = Canvas.GetLeft(fe);
-                top = Canvas.GetTop(fe);
-            }
+            left = Canvas.GetLeft(fe) + GetLeftOfBaseCanvas(baseComp);
+            top = Canvas.GetTop(fe) + GetTopOfBaseCanvas(baseComp);
         }
 
         /// <summary>
